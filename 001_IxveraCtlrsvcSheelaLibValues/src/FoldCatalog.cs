@@ -90,7 +90,7 @@ namespace Ixvera.Ctlrsvc.Sheela.Lib.Values
                 };
             }
 
-            if (folding.Type == FoldType.PortraitWithHeaderAndFooter)
+            if (folding.Type == FoldType.ZFoldLargeSheetsOnly)
             {
                 // A valley fold at the midpoint and a mountain fold at 3/4: 400 PT wide gives 200
                 // and 300.

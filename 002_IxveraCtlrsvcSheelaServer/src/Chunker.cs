@@ -1,6 +1,8 @@
 using Ixvera.Ctlrsvc.Sheela.Lib.IFaces;
 using Ixvera.IFace.Sheelai;
 using System.Collections.Generic;
+using SheetAvailability = Ixvera.IFace.Sheelai.SheetAvailability;
+using SpreadAvailability = Ixvera.IFace.Sheelai.SpreadAvailability;
 
 namespace Ixvera.Ctlrsvc.Sheela.Server
 {

@@ -6,6 +6,7 @@ using Ixvera.Proglibs.Dus;
 using Ixvera.IFace.Sheelai;
 using Ixvera.Ctlrsvc.Sheela.Lib;
 using SheetResult = Ixvera.IFace.Sheelai.SheetResult;
+using SpreadResult = Ixvera.IFace.Sheelai.SpreadResult;
 
 namespace Ixvera.Ctlrsvc.Sheela.Server
 {

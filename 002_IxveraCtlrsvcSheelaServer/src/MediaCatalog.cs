@@ -7,6 +7,8 @@ using Ixvera.Ctlrsvc.Sheela.Lib.Values;
 using Ixvera.IFace.Sheelai;
 using Ixvera.Proglibs.Dus;
 using AO = Ixvera.IFace.AO;
+using MediaDescription = Ixvera.IFace.Sheelai.MediaDescription;
+using MediaTab = Ixvera.IFace.Sheelai.MediaTab;
 
 namespace Ixvera.Ctlrsvc.Sheela.Server
 {
@@ -52,8 +54,8 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
 				// The size is widened to whole microns by floor and ceiling, so a fractional
 				// millimetre value still matches. For example, 210.0005 mm becomes 210000 to
 				// 210001.
-				var heightInMicrons = new Length(mediaKey.Size.Height, LengthUnit.Millimeters).As(LengthUnit.Microns);
-				var widthInMicrons = new Length(mediaKey.Size.Width, LengthUnit.Millimeters).As(LengthUnit.Microns);
+				var heightInMicrons = new Length(mediaKey.Size.Height, LengthUnit.MM).As(LengthUnit.MM) * 1000;
+				var widthInMicrons = new Length(mediaKey.Size.Width, LengthUnit.MM).As(LengthUnit.MM) * 1000;
 
 				var query = new MediaQuery
 				{

@@ -85,11 +85,11 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
         {
             switch (sheetAvailability)
             {
-                case SheetAvailability.Ready:
+                case SheetAvailability.SheetAvailable:
                     return IFace.Sheelai.SheetAvailability.Ready;
-                case SheetAvailability.NotAvailable:
+                case SheetAvailability.NoMoreSheetsAvailable:
                     return IFace.Sheelai.SheetAvailability.NotAvailable;
-                case SheetAvailability.NotEnoughData:
+                case SheetAvailability.MorePdlPagesNeeded:
                     return IFace.Sheelai.SheetAvailability.NotEnoughData;
 					
                 default:
@@ -102,11 +102,11 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
         {
             switch (spreadAvailability)
             {
-                case SpreadAvailability.Ready:
+                case SpreadAvailability.SpreadAvailable:
                     return IFace.Sheelai.SpreadAvailability.Ready;
-                case SpreadAvailability.NotAvailable:
+                case SpreadAvailability.NoMoreSpreadsAvailable:
                     return IFace.Sheelai.SpreadAvailability.NotAvailable;
-                case SpreadAvailability.NotEnoughData:
+                case SpreadAvailability.MorePdlPages:
                     return IFace.Sheelai.SpreadAvailability.NotEnoughData;
 					
                 default:
@@ -194,13 +194,13 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
         {
             switch (punchType)
             {
-                case Values.PunchType.Round2Hole:
+                case Values.PunchType.Two:
                     return PunchType.Round2Hole;
-                case Values.PunchType.Round4Hole:
+                case Values.PunchType.Four:
                     return PunchType.Round4Hole;
-                case Values.PunchType.Round14Hole:
+                case Values.PunchType.Three:
                     return PunchType.Round14Hole;
-                case Values.PunchType.Round16Hole:
+                case Values.PunchType.Fixed:
                     return PunchType.Round16Hole;
                 default:
                     throw new InvalidOperationException("Unknown PunchType" + punchType);
@@ -270,10 +270,10 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
         {
             switch (foldPrintSide)
             {
-                case LibFoldPrintSide.Front:
+                case LibFoldPrintSide.Inside:
                     return FoldPrintSide.Front;
 
-                case LibFoldPrintSide.Back:
+                case LibFoldPrintSide.Outside:
                     return FoldPrintSide.Back;
 
                 default:
@@ -285,28 +285,28 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
         {
             switch (type)
             {
-                case LibFoldType.ZFolding:
+                case LibFoldType.ZFold:
                     return IFace.Sheelai.FoldType.ZFolding;
 
-                case LibFoldType.Folding1AsI:
+                case LibFoldType.VFold:
                     return IFace.Sheelai.FoldType.Folding1AsI;
 
-                case LibFoldType.Folding1AsC:
+                case LibFoldType.GateFold:
                     return IFace.Sheelai.FoldType.Folding1AsC;
 
-                case LibFoldType.Folding1AsL:
+                case LibFoldType.SimpleGateFold:
                     return IFace.Sheelai.FoldType.Folding1AsL;
 
-                case LibFoldType.Folding2AsF:
+                case LibFoldType.ParallelFold:
                     return IFace.Sheelai.FoldType.Folding2AsF;
 
-                case LibFoldType.Folding3AsR:
+                case LibFoldType.TriFoldIn:
                     return IFace.Sheelai.FoldType.Folding3AsR;
 
-                case LibFoldType.Folding3AsDI:
+                case LibFoldType.TriFoldOut:
                     return IFace.Sheelai.FoldType.Folding3AsDI;
 
-                case LibFoldType.Folding3AsPlusNoCrease:
+                case LibFoldType.ZFoldLargeSheetsOnly:
                     return IFace.Sheelai.FoldType.Folding3AsPlusNoCrease;
 
                 default:
@@ -338,13 +338,13 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
 
             switch (same2UpLayout)
             {
-                case Values.Same2UpLayout.Multi2:
+                case Values.Same2UpLayout.IdenticalStacks:
                     return IFace.Sheelai.Same2UpLayout.Multi2;
 
-                case Values.Same2UpLayout.TopBottom:
+                case Values.Same2UpLayout.RotateFirstStack:
                     return IFace.Sheelai.Same2UpLayout.TopBottom;
 
-                case Values.Same2UpLayout.LeftRight:
+                case Values.Same2UpLayout.RotateSecondStack:
                     return IFace.Sheelai.Same2UpLayout.LeftRight;
 
                 default:
@@ -363,13 +363,13 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
 
             switch (layout)
             {
-                case Values.BookletLayout.UnusedCoverSpotLeftFirstPage:
+                case Values.BookletLayout.LayoutOnly:
                     return IFace.Sheelai.BookletLayout.UnusedCoverSpotLeftFirstPage;
 
-                case Values.BookletLayout.UnusedCoverSpotRightFirstPage:
+                case Values.BookletLayout.LayoutCreepInsideOut:
                     return IFace.Sheelai.BookletLayout.UnusedCoverSpotRightFirstPage;
 
-                case Values.BookletLayout.NoUnusedCoverSpotFirstPage:
+                case Values.BookletLayout.LayoutCreepOutsideIn:
                     return IFace.Sheelai.BookletLayout.NoUnusedCoverSpotFirstPage;
 
                 default:
@@ -399,16 +399,16 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
         {
             switch (sheetEdge)
             {
-                case Values.SheetEdge.SheetEdgeTop:
+                case Values.SheetEdge.Top:
                     return SheetEdge.SheetEdgeTop;
 
-                case Values.SheetEdge.SheetEdgeLeft:
+                case Values.SheetEdge.Left:
                     return SheetEdge.SheetEdgeLeft;
 
-                case Values.SheetEdge.SheetEdgeRight:
+                case Values.SheetEdge.Right:
                     return SheetEdge.SheetEdgeRight;
 
-                case Values.SheetEdge.SheetEdgeBottom:
+                case Values.SheetEdge.Bottom:
                     return SheetEdge.SheetEdgeBottom;
 
                 default:
@@ -475,15 +475,15 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
                     return FinishingPosition.BottomLeft;
                 case Values.FinishingPosition.BottomRight:
                     return FinishingPosition.BottomRight;
-                case Values.FinishingPosition.Left:
+                case Values.FinishingPosition.LeftEdge:
                     return FinishingPosition.Left;
-                case Values.FinishingPosition.Right:
+                case Values.FinishingPosition.RightEdge:
                     return FinishingPosition.Right;
-                case Values.FinishingPosition.CenterH:
+                case Values.FinishingPosition.Middle:
                     return FinishingPosition.CenterH;
-                case Values.FinishingPosition.Top:
+                case Values.FinishingPosition.TopEdge:
                     return FinishingPosition.Top;
-                case Values.FinishingPosition.Bottom:
+                case Values.FinishingPosition.BottomEdge:
                     return FinishingPosition.Bottom;
                 default:
                     throw new InvalidOperationException("Unknown FinishingPosition"
@@ -518,8 +518,8 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
             return new TrimSize
             {
                 TrimToTarget = trimSize.Value.TrimToTarget,
-                Width = trimSize.Value.Width.As(LengthUnit.Millimeter),
-                Height = trimSize.Value.Height?.As(LengthUnit.Millimeter)
+                Width = trimSize.Value.Width.As(LengthUnit.MM),
+                Height = trimSize.Value.Height?.As(LengthUnit.MM)
             };
         }
 
@@ -527,9 +527,9 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
         {
             switch (layoutDirection)
             {
-                case Values.LayoutDirection.Horizontal:
+                case Values.LayoutDirection.Row:
                     return LayoutDirection.Horizontal;
-                case Values.LayoutDirection.Vertical:
+                case Values.LayoutDirection.Column:
                     return LayoutDirection.Vertical;
                 default:
                     throw new InvalidOperationException("Unknown LayoutDirection"
@@ -544,14 +544,16 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
         {
             switch (type)
             {
-                case Extractor.ValueType.Spread:
-                    return IFace.Sheelai.ValueType.Spread;
-                case Extractor.ValueType.Sheet:
-                    return IFace.Sheelai.ValueType.Sheet;
-                case Extractor.ValueType.Deliverset:
-                    return IFace.Sheelai.ValueType.Deliverset;
-                case Extractor.ValueType.Job:
-                    return IFace.Sheelai.ValueType.Job;
+                case Extractor.ValueType.InfoBar:
+                    return IFace.Sheelai.ValueType.InfoBar;
+                case Extractor.ValueType.ColorBar:
+                    return IFace.Sheelai.ValueType.ColorBar;
+                case Extractor.ValueType.PdlPage:
+                    return IFace.Sheelai.ValueType.PdlPage;
+                case Extractor.ValueType.Mark:
+                    return IFace.Sheelai.ValueType.Mark;
+                case Extractor.ValueType.PageNumber:
+                    return IFace.Sheelai.ValueType.PageNumber;
                 default:
                     throw new InvalidOperationException("Unknown ValueType" + type);
             }
@@ -565,24 +567,38 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
         {
             switch (type.MarkCategory)
             {
-                case Extractor.MarkCategory.SpreadBarcodePresetName:
+                case Extractor.MarkCategory.Trim:
                     return new IFace.Sheelai.MarkType
                     {
-                        MarkCategory = IFace.Sheelai.MarkCategory.SpreadBarcodePresetName,
+                        MarkCategory = IFace.Sheelai.MarkCategory.Trim,
                         MarkId = type.MarkId
                     };
 
-                case Extractor.MarkCategory.CommonElementName:
+                case Extractor.MarkCategory.Stitch:
                     return new IFace.Sheelai.MarkType
                     {
-                        MarkCategory = IFace.Sheelai.MarkCategory.CommonElementName,
+                        MarkCategory = IFace.Sheelai.MarkCategory.Stitch,
                         MarkId = type.MarkId
                     };
 
-                case Extractor.MarkCategory.ImpositionMarkName:
+                case Extractor.MarkCategory.Fold:
                     return new IFace.Sheelai.MarkType
                     {
-                        MarkCategory = IFace.Sheelai.MarkCategory.ImpositionMarkName,
+                        MarkCategory = IFace.Sheelai.MarkCategory.Fold,
+                        MarkId = type.MarkId
+                    };
+
+                case Extractor.MarkCategory.Cut:
+                    return new IFace.Sheelai.MarkType
+                    {
+                        MarkCategory = IFace.Sheelai.MarkCategory.Cut,
+                        MarkId = type.MarkId
+                    };
+
+                case Extractor.MarkCategory.Punch:
+                    return new IFace.Sheelai.MarkType
+                    {
+                        MarkCategory = IFace.Sheelai.MarkCategory.Punch,
                         MarkId = type.MarkId
                     };
 
@@ -623,8 +639,8 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
 
             return new IFace.Sheelai.Size
             {
-                Width = size.Width.As(LengthUnit.Millimeter),
-                Height = size.Height.As(LengthUnit.Millimeter)
+                Width = size.Width.As(LengthUnit.MM),
+                Height = size.Height.As(LengthUnit.MM)
 
             };
         }
@@ -670,8 +686,8 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
 
             return new IFace.Sheelai.Point
             {
-                X = point.X.As(LengthUnit.Millimeter),
-                Y = point.Y.As(LengthUnit.Millimeter)
+                X = point.X.As(LengthUnit.MM),
+                Y = point.Y.As(LengthUnit.MM)
             };
         }
 
@@ -679,14 +695,14 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
         {
             switch (mediaOrigin)
             {
-                case Values.MediaOrigin.Pdl:
+                case Values.MediaOrigin.PdlPage:
                     return MediaSource.Pdl;
 
-                case Values.MediaOrigin.Repo:
+                case Values.MediaOrigin.FrontCover:
                     return MediaSource.Repo;
 
-                case Values.MediaOrigin.Timeout:
-                    return MediaSource.Timeout;
+                case Values.MediaOrigin.BackCover:
+                    return MediaSource.Repo;
 
                 default:
                     throw new InvalidOperationException("Unknown MediaOrigin" + mediaOrigin);
@@ -697,9 +713,9 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
         {
             switch (mediaTab)
             {
-                case Values.MediaTab.Normal:
+                case Values.MediaTab.No:
                     return IFace.Sheelai.MediaTab.Normal;
-                case Values.MediaTab.Inverted:
+                case Values.MediaTab.Inclusive:
                     return IFace.Sheelai.MediaTab.Inverted;
                 default:
                     throw new InvalidOperationException("Unknown MediaTab" + mediaTab);
@@ -710,9 +726,9 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
         {
             switch (mediaFeedEdge)
             {
-                case Values.MediaFeedEdge.Short:
+                case Values.MediaFeedEdge.SEF:
                     return MediaFeedEdge.Short;
-                case Values.MediaFeedEdge.Long:
+                case Values.MediaFeedEdge.LEF:
                     return MediaFeedEdge.Long;
                 default:
                     throw new InvalidOperationException("Unknown MediaFeedEdge" + mediaFeedEdge);
@@ -742,13 +758,13 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
             switch (coverPrintSides)
             {
                 case IFace.Sheelai.CoverPlexity.Simplex:
-                    return CoverPlexity.Simplex;
+                    return CoverPlexity.FrontOnly;
                 case IFace.Sheelai.CoverPlexity.DuplexLeft:
-                    return CoverPlexity.DuplexLeft;
+                    return CoverPlexity.Both;
                 case IFace.Sheelai.CoverPlexity.DuplexRight:
-                    return CoverPlexity.DuplexRight;
+                    return CoverPlexity.Both;
                 case IFace.Sheelai.CoverPlexity.Duplex2Up:
-                    return CoverPlexity.Duplex2Up;
+                    return CoverPlexity.Both;
                 default:
                     throw new InvalidOperationException("Unknown CoverPlexity" + coverPrintSides);
             }
@@ -767,10 +783,10 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
             // The bar type is not part of the interface bar parameters. It is fixed here from
             // which field the bar came from.
             var inforBar = deliversetSettings.HasInfoBar
-                ? (Values.BarParameters?)ToSheelaLib(deliversetSettings.InfoBar, Values.BarType.Info)
+                ? (Values.BarParameters?)ToSheelaLib(deliversetSettings.InfoBar, Values.BarType.InfoBar)
                 : null;
             var colorBar = deliversetSettings.HasColorBar
-                ? (Values.BarParameters?)ToSheelaLib(deliversetSettings.ColorBar, Values.BarType.Color)
+                ? (Values.BarParameters?)ToSheelaLib(deliversetSettings.ColorBar, Values.BarType.ColorBar)
                 : null;
             var stapling = ToSheelaLib(deliversetSettings.Stapling);
             var trimming = ToSheelaLib(deliversetSettings.Trimming);
@@ -803,13 +819,13 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
             switch (layout)
             {
                 case IFace.Sheelai.BookletLayout.UnusedCoverSpotLeftFirstPage:
-                    return Values.BookletLayout.UnusedCoverSpotLeftFirstPage;
+                    return Values.BookletLayout.LayoutOnly;
 
                 case IFace.Sheelai.BookletLayout.UnusedCoverSpotRightFirstPage:
-                    return Values.BookletLayout.UnusedCoverSpotRightFirstPage;
+                    return Values.BookletLayout.LayoutCreepInsideOut;
 
                 case IFace.Sheelai.BookletLayout.NoUnusedCoverSpotFirstPage:
-                    return Values.BookletLayout.NoUnusedCoverSpotFirstPage;
+                    return Values.BookletLayout.LayoutCreepOutsideIn;
 
                 default:
                     throw new InvalidOperationException("Unknown BookletLayout" + layout);
@@ -834,10 +850,10 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
             switch (foldPrintSide)
             {
                 case FoldPrintSide.Front:
-                    return Values.FoldPrintSide.Front;
+                    return Values.FoldPrintSide.Inside;
 
                 case FoldPrintSide.Back:
-                    return Values.FoldPrintSide.Back;
+                    return Values.FoldPrintSide.Outside;
 
                 default:
                     throw new InvalidOperationException("Unknown FoldPrintSide: " + foldPrintSide);
@@ -849,28 +865,28 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
             switch (type)
             {
                 case IFace.Sheelai.FoldType.ZFolding:
-                    return Values.FoldType.ZFolding;
+                    return Values.FoldType.ZFold;
 
                 case IFace.Sheelai.FoldType.Folding1AsI:
-                    return Values.FoldType.Folding1AsI;
+                    return Values.FoldType.VFold;
 
                 case IFace.Sheelai.FoldType.Folding1AsC:
-                    return Values.FoldType.Folding1AsC;
+                    return Values.FoldType.GateFold;
 
                 case IFace.Sheelai.FoldType.Folding1AsL:
-                    return Values.FoldType.Folding1AsL;
+                    return Values.FoldType.SimpleGateFold;
 
                 case IFace.Sheelai.FoldType.Folding2AsF:
-                    return Values.FoldType.Folding2AsF;
+                    return Values.FoldType.ParallelFold;
 
                 case IFace.Sheelai.FoldType.Folding3AsR:
-                    return Values.FoldType.Folding3AsR;
+                    return Values.FoldType.TriFoldIn;
 
                 case IFace.Sheelai.FoldType.Folding3AsDI:
-                    return Values.FoldType.Folding3AsDI;
+                    return Values.FoldType.TriFoldOut;
 
                 case IFace.Sheelai.FoldType.Folding3AsPlusNoCrease:
-                    return Values.FoldType.Folding3AsPlusNoCrease;
+                    return Values.FoldType.ZFoldLargeSheetsOnly;
 
                 default:
                     throw new InvalidOperationException("Unknown FoldType: " + type);
@@ -909,13 +925,13 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
             switch (edge)
             {
                 case IFace.Sheelai.SheetEdge.SheetEdgeTop:
-                    return Values.SheetEdge.SheetEdgeTop;
+                    return Values.SheetEdge.Top;
                 case IFace.Sheelai.SheetEdge.SheetEdgeLeft:
-                    return Values.SheetEdge.SheetEdgeLeft;
+                    return Values.SheetEdge.Left;
                 case IFace.Sheelai.SheetEdge.SheetEdgeRight:
-                    return Values.SheetEdge.SheetEdgeRight;
+                    return Values.SheetEdge.Right;
                 case IFace.Sheelai.SheetEdge.SheetEdgeBottom:
-                    return Values.SheetEdge.SheetEdgeBottom;
+                    return Values.SheetEdge.Bottom;
                 default:
                     throw new InvalidOperationException("Unknown SheetEdge: " + edge);
             }
@@ -945,13 +961,13 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
             switch (same2UpLayout.Value)
             {
                 case IFace.Sheelai.Same2UpLayout.Multi2:
-                    return Values.Same2UpLayout.Multi2;
+                    return Values.Same2UpLayout.IdenticalStacks;
 
                 case IFace.Sheelai.Same2UpLayout.TopBottom:
-                    return Values.Same2UpLayout.TopBottom;
+                    return Values.Same2UpLayout.RotateFirstStack;
 
                 case IFace.Sheelai.Same2UpLayout.LeftRight:
-                    return Values.Same2UpLayout.LeftRight;
+                    return Values.Same2UpLayout.RotateSecondStack;
 
                 default:
                     throw new InvalidOperationException("Unknown Same2UpLayout: " + same2UpLayout);
@@ -976,9 +992,9 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
             switch (layoutDirection)
             {
                 case IFace.Sheelai.LayoutDirection.Horizontal:
-                    return Values.LayoutDirection.Horizontal;
+                    return Values.LayoutDirection.Row;
                 case IFace.Sheelai.LayoutDirection.Vertical:
-                    return Values.LayoutDirection.Vertical;
+                    return Values.LayoutDirection.Column;
                 default:
                     throw new InvalidOperationException("Unknown LayoutDirection: "
                                                         + layoutDirection);
@@ -1013,19 +1029,19 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
                     return Values.FinishingPosition.BottomRight;
 
                 case FinishingPosition.Left:
-                    return Values.FinishingPosition.Left;
+                    return Values.FinishingPosition.LeftEdge;
 
                 case FinishingPosition.Right:
-                    return Values.FinishingPosition.Right;
+                    return Values.FinishingPosition.RightEdge;
 
                 case FinishingPosition.CenterH:
-                    return Values.FinishingPosition.CenterH;
+                    return Values.FinishingPosition.Middle;
 
                 case FinishingPosition.Top:
-                    return Values.FinishingPosition.Top;
+                    return Values.FinishingPosition.TopEdge;
 
                 case FinishingPosition.Bottom:
-                    return Values.FinishingPosition.Bottom;
+                    return Values.FinishingPosition.BottomEdge;
 
                 default:
                     throw new InvalidOperationException("Unknown FinishingPosition: " +
@@ -1146,13 +1162,13 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
             switch (punchType)
             {
                 case PunchType.Round2Hole:
-                    return Values.PunchType.Round2Hole;
+                    return Values.PunchType.Two;
                 case PunchType.Round4Hole:
-                    return Values.PunchType.Round4Hole;
+                    return Values.PunchType.Four;
                 case PunchType.Round14Hole:
-                    return Values.PunchType.Round14Hole;
+                    return Values.PunchType.Three;
                 case PunchType.Round16Hole:
-                    return Values.PunchType.Round16Hole;
+                    return Values.PunchType.Fixed;
                 default:
                     throw new InvalidOperationException("Unknown PunchType: " + punchType);
             }
@@ -1189,9 +1205,9 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
             switch (mediaFeedEdge)
             {
                 case MediaFeedEdge.Long:
-                    return Values.MediaFeedEdge.Long;
+                    return Values.MediaFeedEdge.LEF;
                 case MediaFeedEdge.Short:
-                    return Values.MediaFeedEdge.Short;
+                    return Values.MediaFeedEdge.SEF;
             }
 
             throw new InvalidOperationException("Unknown MediaFeedEdge" + mediaFeedEdge);
@@ -1220,9 +1236,9 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
             switch (mediaTab)
             {
                 case IFace.Sheelai.MediaTab.Normal:
-                    return Values.MediaTab.Normal;
+                    return Values.MediaTab.No;
                 case IFace.Sheelai.MediaTab.Inverted:
-                    return Values.MediaTab.Inverted;
+                    return Values.MediaTab.Inclusive;
 
                 default:
                     throw new InvalidOperationException("Unknown MediaTab" + mediaTab);
@@ -1313,10 +1329,10 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
         {
             var rectangle = new Rectangle(contentSize);
 
-            var lowerLeft = new Point(new Length(rectangle.LowerLeft.X.AsPT + margins.Left, LengthUnit.Millimeter),
-                                      new Length(rectangle.LowerLeft.Y.AsPT + margins.Bottom, LengthUnit.Millimeter));
-            var upperRight = new Point(new Length(rectangle.UpperRight.X.AsPT - margins.Right, LengthUnit.Millimeter),
-                                       new Length(rectangle.UpperRight.Y.AsPT - margins.Top, LengthUnit.Millimeter));
+            var lowerLeft = new Point(new Length(rectangle.LowerLeft.X.As(LengthUnit.MM) + margins.Left, LengthUnit.MM),
+                                      new Length(rectangle.LowerLeft.Y.As(LengthUnit.MM) + margins.Bottom, LengthUnit.MM));
+            var upperRight = new Point(new Length(rectangle.UpperRight.X.As(LengthUnit.MM) - margins.Right, LengthUnit.MM),
+                                       new Length(rectangle.UpperRight.Y.As(LengthUnit.MM) - margins.Top, LengthUnit.MM));
 
             return new Rectangle(lowerLeft, upperRight);
         }
@@ -1421,11 +1437,11 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
             switch (requiredLeafSide)
             {
                 case IFace.Sheelai.RequiredLeafSide.FrontOnly:
-                    return Values.RequiredLeafSide.FrontOnly;
+                    return Values.RequiredLeafSide.ForceToFront;
                 case IFace.Sheelai.RequiredLeafSide.BackOnly:
-                    return Values.RequiredLeafSide.BackOnly;
+                    return Values.RequiredLeafSide.ForceToBack;
                 case IFace.Sheelai.RequiredLeafSide.Any:
-                    return Values.RequiredLeafSide.Any;
+                    return Values.RequiredLeafSide.Automatic;
                 default:
                     throw new InvalidOperationException("Unknown RequiredLeafSide"
                                                         + requiredLeafSide);
@@ -1438,7 +1454,7 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
         /// </summary>
         private Length ToSheelaLib(double? length)
         {
-            return length.HasValue ? new Length(length.Value, LengthUnit.Millimeter) : (Length)null;
+            return length.HasValue ? new Length(length.Value, LengthUnit.MM) : (Length)null;
         }
 
 
@@ -1456,8 +1472,8 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
         /// </summary>
         private Point ToSheelaLib(IFace.Sheelai.Point point)
         {
-            return new Point(new Length(point.X, LengthUnit.Millimeter),
-                             new Length(point.Y, LengthUnit.Millimeter));
+            return new Point(new Length(point.X, LengthUnit.MM),
+                             new Length(point.Y, LengthUnit.MM));
         }
 
         /// <summary>
@@ -1468,8 +1484,8 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
         {
             if (size == null)
                 return null;
-            return new Values.Size(new Length(size.Width, LengthUnit.Millimeter),
-                                   new Length(size.Height, LengthUnit.Millimeter));
+            return new Values.Size(new Length(size.Width, LengthUnit.MM),
+                                   new Length(size.Height, LengthUnit.MM));
         }
     }
 }

@@ -65,7 +65,7 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
             Length width = new Length(0d, LengthUnit.MM);
             // Here "vertical" is true for both InsideOut positionings, which place the leaves side
             // by side. All other positionings stack them top to bottom.
-            bool vertical = spread.Positioning == SpreadPositioning.HorizontalInsideOut || spread.Positioning == SpreadPositioning.VerticalInsideOut;
+            bool vertical = spread.Positioning == SpreadPositioning.LeftRight || spread.Positioning == SpreadPositioning.RightLeft;
             if (spread.First == null && spread.Second != null)
             {
                 height = spread.Second.Size.Height;
@@ -289,7 +289,7 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
 
             // With vertical positionings the second leaf is appended first, so the first leaf is
             // painted on top where the two overlap.
-            if (spread.Positioning == SpreadPositioning.VerticalOutsideIn || spread.Positioning == SpreadPositioning.VerticalInsideOut)
+            if (spread.Positioning == SpreadPositioning.BottomTop || spread.Positioning == SpreadPositioning.RightLeft)
             {
                 svgElement.AppendChild(secondInSpread);
                 svgElement.AppendChild(firstInSpread);
@@ -385,7 +385,7 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
         /// </summary>
         private static bool IsInsertPage(RenderInstruction renderInstruction)
         {
-            return renderInstruction.Type == ValueType.Content && !renderInstruction.Size.IsValid;
+            return renderInstruction.Type == ValueType.PdlPage && !renderInstruction.Size.IsValid;
         }
 
         /// <summary>
@@ -398,15 +398,15 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
             var topShift = shift.Height - faceSize.Height > Length.ZeroPT ? shift.Height - faceSize.Height : Length.ZeroPT;
             switch (spreadPositioning)
             {
-                case SpreadPositioning.HorizontalInsideOut:
+                case SpreadPositioning.LeftRight:
                     return new Translation(Length.ZeroMM, topShift);
-                case SpreadPositioning.VerticalInsideOut:
+                case SpreadPositioning.RightLeft:
                     return new Translation(shift.Width + separation, topShift);
-                case SpreadPositioning.HorizontalOutsideInOriginal:
+                case SpreadPositioning.TopBottom:
                     return new Translation(Length.ZeroMM, Length.ZeroMM);
-                case SpreadPositioning.VerticalOutsideIn:
+                case SpreadPositioning.BottomTop:
                     return new Translation(Length.ZeroMM, shift.Height + separation);
-                case SpreadPositioning.HorizontalOutsideIn:
+                case SpreadPositioning.TopBottomCalendar:
                     return new Translation(Length.ZeroMM, Length.ZeroMM);
                 default:
                     // Unlisted positionings are not supported and throw.
@@ -424,15 +424,15 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
             attr = AddGoToSvgCoordinates(attr, faceSize);
             switch (spreadPositioning)
             {
-                case SpreadPositioning.HorizontalInsideOut:
+                case SpreadPositioning.LeftRight:
                     return AddTurnLeafOverLeftOrRight(attr, faceSize);
-                case SpreadPositioning.VerticalInsideOut:
+                case SpreadPositioning.RightLeft:
                     return AddTurnLeafOverLeftOrRight(attr, faceSize);
-                case SpreadPositioning.HorizontalOutsideInOriginal:
+                case SpreadPositioning.TopBottom:
                     return AddTurnLeafOverTopOrBottom(attr, faceSize);
-                case SpreadPositioning.VerticalOutsideIn:
+                case SpreadPositioning.BottomTop:
                     return AddTurnLeafOverTopOrBottom(attr, faceSize);
-                case SpreadPositioning.HorizontalOutsideIn:
+                case SpreadPositioning.TopBottomCalendar:
                     return AddTurnLeafOverTopOrBottom(attr, faceSize);
                 default:
                     throw new NotImplementedException();
@@ -449,15 +449,15 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
             var topShift = shift.Height - faceSize.Height > Length.ZeroPT ? shift.Height - faceSize.Height : Length.ZeroPT;
             switch (spreadPositioning)
             {
-                case SpreadPositioning.HorizontalInsideOut:
+                case SpreadPositioning.LeftRight:
                     return new Translation(shift.Width + separation, topShift);
-                case SpreadPositioning.VerticalInsideOut:
+                case SpreadPositioning.RightLeft:
                     return new Translation(Length.ZeroMM, topShift);
-                case SpreadPositioning.HorizontalOutsideInOriginal:
+                case SpreadPositioning.TopBottom:
                     return new Translation(Length.ZeroMM, shift.Height + separation);
-                case SpreadPositioning.VerticalOutsideIn:
+                case SpreadPositioning.BottomTop:
                     return new Translation(Length.ZeroMM, Length.ZeroMM);
-                case SpreadPositioning.HorizontalOutsideIn:
+                case SpreadPositioning.TopBottomCalendar:
                     return new Translation(Length.ZeroMM, shift.Height + separation);
                 default:
                     throw new NotImplementedException();
@@ -590,17 +590,17 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
 
             switch (instruction.Type)
             {
-                case ValueType.Content:
+                case ValueType.PdlPage:
                     AddClipPath(innerContent, instruction.ClipPath);
                     // The placeholder is drawn before the content, so the page content covers it.
                     PdlPage.DrawContentPlaceHolder(innerContent, instruction.Size, instruction.PdlPageId.Value, mediaColor, ShowPageMark);
                     PdlPage.DrawContent(innerContent, instruction.Size, instruction.PdlPageId.Value, mediaColor);
                     break;
-                case ValueType.Color:
+                case ValueType.ColorBar:
                     AddClipPath(innerContent, instruction.ClipPath);
                     ColorOrInfoBar.DrawBar(innerContent, instruction.Size, instruction.Type, instruction.ColorBarName, ShowBars);
                     break;
-                case ValueType.Info:
+                case ValueType.InfoBar:
                     AddClipPath(innerContent, instruction.ClipPath);
                     ColorOrInfoBar.DrawBar(innerContent, instruction.Size, instruction.Type, instruction.InfoBarName, ShowBars);
                     break;
@@ -644,7 +644,7 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
                 case MarkCategory.Stitch:
                     MarkStitch.Draw(parent, size, markType, backSide);
                     break;
-                case MarkCategory.TR:
+                case MarkCategory.Trim:
                     MarkTrim.Draw(parent, size, markType, backSide);
                     break;
                 case MarkCategory.Punch:

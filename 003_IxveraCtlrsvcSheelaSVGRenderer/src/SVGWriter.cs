@@ -76,8 +76,8 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
 			XmlElement offset = doc.CreateElement("feOffset", svgRef);
 			AppendAttribute(offset, "result", "offOut");
 			AppendAttribute(offset, "in", "SourceAlpha");
-			AppendAttribute(offset, "dx", new Length(8));
-			AppendAttribute(offset, "dy", new Length(8));
+			AppendAttribute(offset, "dx", new Length(8, LengthUnit.PT));
+			AppendAttribute(offset, "dy", new Length(8, LengthUnit.PT));
 			filterArea.AppendChild(offset);
 
 			XmlElement blur = doc.CreateElement("feGaussianBlur", svgRef);
@@ -432,7 +432,7 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
 		/// <summary>
 		/// Returns a group with a clip that is inset by a 0.2mm border on every side. Inside it, a
 		/// translated group holds the flipped text, which sits on a white background filter.
-		/// Alignments other than LEFT, CENTER or RIGHT, and TOP, CENTER or BOTTOM, throw.
+		/// Alignments other than Left, Center or Right, and Top, Center or Bottom, throw.
 		/// </summary>
 		public virtual XmlElement CreateElementPageNumberText(
 			XmlDocument doc,
@@ -448,7 +448,7 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
 			string textAnchor;
 			switch (alignment.Horizontal)
 			{
-				case HorizontalAlignment.LEFT:
+				case HorizontalAlignment.Left:
 				{
 					x = size.Width * 0.0;
 					// Moves left-aligned text inward by the border. Right-aligned text moves by
@@ -457,11 +457,11 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
 					textAnchor = "start";
 					break;
 				}
-				case HorizontalAlignment.CENTER:
+				case HorizontalAlignment.Center:
 					x = size.Width * 0.5;
 					textAnchor = "middle";
 					break;
-				case HorizontalAlignment.RIGHT:
+				case HorizontalAlignment.Right:
 				{
 					x = size.Width * 1.0;
 					translation = translation.Dx(-border);
@@ -477,7 +477,7 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
 			Length y;
 			switch (alignment.Vertical)
 			{
-				case VerticalAlignment.TOP:
+				case VerticalAlignment.Top:
 				{
 					y = size.Height * 0.0;
 					// The baseline is shifted by three quarters of the font size, so a 12pt font
@@ -487,7 +487,7 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
 					break;
 				}
 
-				case VerticalAlignment.CENTER:
+				case VerticalAlignment.Center:
 					y = size.Height * 0.5;
 					// The baseline is shifted by a quarter of the font size the other way, so a
 					// 12pt font gives dy = -3.
@@ -495,7 +495,7 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
 					translation = translation.Dy(border);
 
 					break;
-				case VerticalAlignment.BOTTOM:
+				case VerticalAlignment.Bottom:
 				{
 					y = size.Height * 1.0;
 					dy = -fontSize * 0.25;

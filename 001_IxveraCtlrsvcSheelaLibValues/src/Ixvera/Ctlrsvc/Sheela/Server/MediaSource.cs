@@ -1,4 +1,4 @@
-namespace Ixvera.Ctlrsvc.Sheela.Server
+namespace Ixvera.Ctlrsvc.Sheela.Lib.Values
 {
     using Ixvera.Ctlrsvc.Sheela.Lib.Values;
 

@@ -1,4 +1,4 @@
-namespace Ixvera.Ctlrsvc.Sheela.Server
+namespace Ixvera.Ctlrsvc.Sheela.Lib.Values
 {
     /// <summary>
     /// The page count placed on one surface and the order they are laid out in.

@@ -1,0 +1,10 @@
+namespace Ixvera.Ctlrsvc.Sheela.Lib.Objects
+{
+    /// <summary>
+    /// A reading spread as the library reports it; the spread itself is rendered by the
+    /// SheetToSpreadConvertor.
+    /// </summary>
+    public class Spread
+    {
+    }
+}

@@ -1,0 +1,417 @@
+// Stand-in for the controller's media catalogue server (Ixvera.IFace.Mcat): one in-memory catalogue,
+// loaded from media-catalog.csv next to the assembly (or the file named by the environment variable
+// MCAT_DATA), that clients register with, query, and are told about changes.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+
+namespace Ixvera.IFace.Mcat
+{
+    /// <summary>
+    /// A connection to the media catalogue server.
+    /// </summary>
+    public interface IMediaCatalog
+    {
+        IServerSession RegisterClient(string clientName, IClientSession client);
+    }
+
+    /// <summary>
+    /// One registered client of the media catalogue.
+    /// </summary>
+    public interface IServerSession
+    {
+        IMediaIterator OpenCatalog();
+
+        void Unregister();
+    }
+
+    /// <summary>
+    /// What the catalogue calls back on a registered client.
+    /// </summary>
+    public interface IClientSession
+    {
+        void CatalogChanged();
+
+        void SpecialMediaChanged(SpecialMediaId identifier);
+    }
+
+    /// <summary>
+    /// The media with a special role in the printer.
+    /// </summary>
+    public enum SpecialMediaId
+    {
+        DefaultMedia,
+        FrontCoverMedia,
+        BackCoverMedia,
+        InsertMedia
+    }
+
+    /// <summary>
+    /// Walks the catalogue's media that match the query.
+    /// </summary>
+    public interface IMediaIterator
+    {
+        /// <summary>
+        /// Sets the query and starts again at the first medium.
+        /// </summary>
+        void SetMediaQuery(MediaQuery query);
+
+        /// <summary>
+        /// The next matching medium; false when there is none left.
+        /// </summary>
+        bool GetNextMedia(out Media media);
+    }
+
+    /// <summary>
+    /// A medium matches when every field fits: strings equal (null or empty matches any),
+    /// numbers and flags equal, weight, length and width within their ranges. Lengths in microns,
+    /// weight in g/m².
+    /// </summary>
+    public class MediaQuery
+    {
+        public string Name { get; set; }
+        public string Type { get; set; }
+        public string ColorName { get; set; }
+        public int CycleLength { get; set; }
+        public int PunchCount { get; set; }
+        public int MinWeight { get; set; }
+        public int MaxWeight { get; set; }
+        public int MinLength { get; set; }
+        public int MaxLength { get; set; }
+        public int MinWidth { get; set; }
+        public int MaxWidth { get; set; }
+        public bool IsInsert { get; set; }
+        public bool IsTab { get; set; }
+
+        public bool Matches(Media media)
+        {
+            return MatchesText(Name, media.Name)
+                && MatchesText(Type, media.Type)
+                && MatchesText(ColorName, media.ColorName)
+                && CycleLength == media.CycleLength
+                && PunchCount == media.PunchCount
+                && IsInsert == media.IsInsert
+                && IsTab == media.IsTab
+                && MinWeight <= media.Weight && media.Weight <= MaxWeight
+                && MinLength <= media.Length && media.Length <= MaxLength
+                && MinWidth <= media.Width && media.Width <= MaxWidth;
+        }
+
+        private static bool MatchesText(string wanted, string actual)
+        {
+            return string.IsNullOrEmpty(wanted) || wanted == actual;
+        }
+    }
+
+    /// <summary>
+    /// One catalogue entry. Lengths in microns, weight in g/m², RgbValue -1 for no colour.
+    /// </summary>
+    public class Media
+    {
+        public string Name { get; set; }
+        public string Type { get; set; }
+        public string ColorName { get; set; }
+        public int RgbValue { get; set; } = -1;
+        public int Weight { get; set; }
+        public int Width { get; set; }
+        public int Length { get; set; }
+        public int? Thickness { get; set; }
+        public bool IsTab { get; set; }
+        public bool IsInsert { get; set; }
+        public int CycleLength { get; set; }
+        public int PunchCount { get; set; }
+
+        public override string ToString()
+        {
+            return $"Media<{Name}, {Type}, {ColorName}, {Width}x{Length}um, {Weight}g>";
+        }
+    }
+
+    public static class MediaCatalogConnector
+    {
+        /// <summary>
+        /// Environment variable naming the catalogue's data file.
+        /// </summary>
+        public const string DataFileVariable = "MCAT_DATA";
+
+        private static readonly object Lock = new object();
+        private static MediaCatalogServer _catalog;
+        private static int _connectionCount;
+
+        /// <summary>
+        /// The one running catalogue, loaded from its data file on first use.
+        /// </summary>
+        public static MediaCatalogServer Catalog
+        {
+            get
+            {
+                lock (Lock)
+                {
+                    if (_catalog == null)
+                    {
+                        string path = Environment.GetEnvironmentVariable(DataFileVariable);
+                        if (string.IsNullOrEmpty(path))
+                        {
+                            path = Path.Combine(AppContext.BaseDirectory, "media-catalog.csv");
+                        }
+                        _catalog = MediaCatalogServer.Load(path);
+                    }
+                    return _catalog;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Connections made and not yet disconnected.
+        /// </summary>
+        public static int ConnectionCount
+        {
+            get
+            {
+                lock (Lock)
+                {
+                    return _connectionCount;
+                }
+            }
+        }
+
+        public static IMediaCatalog Connect()
+        {
+            MediaCatalogServer catalog = Catalog;
+            lock (Lock)
+            {
+                _connectionCount++;
+            }
+            return catalog;
+        }
+
+        public static void Disconnect(IMediaCatalog connection)
+        {
+            lock (Lock)
+            {
+                if (connection == null || connection != _catalog)
+                {
+                    throw new ArgumentException("Not a connection of the media catalogue", nameof(connection));
+                }
+                if (_connectionCount == 0)
+                {
+                    throw new InvalidOperationException("Disconnect without a connection");
+                }
+                _connectionCount--;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The media catalogue: its media and its registered clients.
+    /// </summary>
+    public class MediaCatalogServer : IMediaCatalog
+    {
+        private readonly object _lock = new object();
+        private readonly List<Media> _media = new List<Media>();
+        private readonly List<MediaCatalogSession> _clients = new List<MediaCatalogSession>();
+
+        internal MediaCatalogServer()
+        {
+        }
+
+        public int RegisteredClientCount
+        {
+            get
+            {
+                lock (_lock)
+                {
+                    return _clients.Count;
+                }
+            }
+        }
+
+        public IServerSession RegisterClient(string clientName, IClientSession client)
+        {
+            if (client == null)
+            {
+                throw new ArgumentNullException(nameof(client));
+            }
+            var session = new MediaCatalogSession(this, clientName, client);
+            lock (_lock)
+            {
+                _clients.Add(session);
+            }
+            return session;
+        }
+
+        /// <summary>
+        /// Adds a medium and tells every registered client that the catalogue changed.
+        /// </summary>
+        public void AddMedia(Media media)
+        {
+            if (media == null)
+            {
+                throw new ArgumentNullException(nameof(media));
+            }
+            List<MediaCatalogSession> clients;
+            lock (_lock)
+            {
+                _media.Add(media);
+                clients = _clients.ToList();
+            }
+            foreach (MediaCatalogSession session in clients)
+            {
+                session.Client.CatalogChanged();
+            }
+        }
+
+        internal List<Media> Snapshot()
+        {
+            lock (_lock)
+            {
+                return _media.ToList();
+            }
+        }
+
+        internal void Unregister(MediaCatalogSession session)
+        {
+            lock (_lock)
+            {
+                if (!_clients.Remove(session))
+                {
+                    throw new InvalidOperationException($"Client '{session.ClientName}' is not registered");
+                }
+            }
+        }
+
+        internal bool IsRegistered(MediaCatalogSession session)
+        {
+            lock (_lock)
+            {
+                return _clients.Contains(session);
+            }
+        }
+
+        /// <summary>
+        /// Reads a data file: a header line, then one medium a line with the fields
+        /// Name;Type;ColorName;RgbValue;Weight;Width;Length;Thickness;IsTab;IsInsert;CycleLength;PunchCount.
+        /// RgbValue is decimal or 0x-hex (-1: no colour); an empty Thickness is unknown. Blank lines and
+        /// lines starting with '#' are skipped.
+        /// </summary>
+        internal static MediaCatalogServer Load(string path)
+        {
+            if (!File.Exists(path))
+            {
+                throw new FileNotFoundException(
+                    $"Media catalogue data file not found (set {MediaCatalogConnector.DataFileVariable} to use another)", path);
+            }
+            var catalog = new MediaCatalogServer();
+            string[] lines = File.ReadAllLines(path);
+            for (int i = 1; i < lines.Length; i++)
+            {
+                string line = lines[i].Trim();
+                if (line.Length == 0 || line.StartsWith("#"))
+                {
+                    continue;
+                }
+                string[] fields = line.Split(';').Select(f => f.Trim()).ToArray();
+                if (fields.Length != 12)
+                {
+                    throw new FormatException($"{path}:{i + 1}: expected 12 fields, found {fields.Length}");
+                }
+                catalog._media.Add(new Media
+                {
+                    Name = fields[0],
+                    Type = fields[1],
+                    ColorName = fields[2],
+                    RgbValue = ParseRgb(fields[3]),
+                    Weight = int.Parse(fields[4], CultureInfo.InvariantCulture),
+                    Width = int.Parse(fields[5], CultureInfo.InvariantCulture),
+                    Length = int.Parse(fields[6], CultureInfo.InvariantCulture),
+                    Thickness = fields[7].Length == 0 ? (int?)null : int.Parse(fields[7], CultureInfo.InvariantCulture),
+                    IsTab = bool.Parse(fields[8]),
+                    IsInsert = bool.Parse(fields[9]),
+                    CycleLength = int.Parse(fields[10], CultureInfo.InvariantCulture),
+                    PunchCount = int.Parse(fields[11], CultureInfo.InvariantCulture)
+                });
+            }
+            return catalog;
+        }
+
+        private static int ParseRgb(string text)
+        {
+            if (text.StartsWith("0x", StringComparison.OrdinalIgnoreCase))
+            {
+                return int.Parse(text.Substring(2), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
+            }
+            return int.Parse(text, CultureInfo.InvariantCulture);
+        }
+    }
+
+    /// <summary>
+    /// A client's registration with the catalogue.
+    /// </summary>
+    public class MediaCatalogSession : IServerSession
+    {
+        private readonly MediaCatalogServer _catalog;
+
+        internal MediaCatalogSession(MediaCatalogServer catalog, string clientName, IClientSession client)
+        {
+            _catalog = catalog;
+            ClientName = clientName;
+            Client = client;
+        }
+
+        public string ClientName { get; }
+
+        internal IClientSession Client { get; }
+
+        /// <summary>
+        /// An iterator over the catalogue as it is now; with no query set it walks every medium.
+        /// </summary>
+        public IMediaIterator OpenCatalog()
+        {
+            if (!_catalog.IsRegistered(this))
+            {
+                throw new InvalidOperationException($"Client '{ClientName}' is not registered");
+            }
+            return new MediaIterator(_catalog.Snapshot());
+        }
+
+        public void Unregister()
+        {
+            _catalog.Unregister(this);
+        }
+    }
+
+    public class MediaIterator : IMediaIterator
+    {
+        private readonly List<Media> _media;
+        private MediaQuery _query;
+        private int _next;
+
+        internal MediaIterator(List<Media> media)
+        {
+            _media = media;
+        }
+
+        public void SetMediaQuery(MediaQuery query)
+        {
+            _query = query;
+            _next = 0;
+        }
+
+        public bool GetNextMedia(out Media media)
+        {
+            while (_next < _media.Count)
+            {
+                Media candidate = _media[_next++];
+                if (_query == null || _query.Matches(candidate))
+                {
+                    media = candidate;
+                    return true;
+                }
+            }
+            media = null;
+            return false;
+        }
+    }
+}
