@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Threading;
@@ -159,9 +160,34 @@ namespace Ixvera.Ctlrsvc.Sheela.SheelaHost
             return $"{Describe(spread.FirstLeafFace)} | {Describe(spread.SecondLeafFace)} ({spread.Positioning})";
         }
 
+        /// <summary>
+        /// A leaf face shows the pages of its sheet face whose centre lies on the leaf.
+        /// </summary>
         private static string Describe(LeafFace leafFace)
         {
-            return leafFace == null ? "-" : Describe(leafFace.Leaf.Sheet.Front);
+            if (leafFace == null)
+            {
+                return "-";
+            }
+            const double pointsPerMillimetre = 72 / 25.4;
+            var leaf = leafFace.Leaf;
+            var corner = Apply(leaf.CtmToSheet, leaf.Size.Width * pointsPerMillimetre, leaf.Size.Height * pointsPerMillimetre);
+            var origin = Apply(leaf.CtmToSheet, 0, 0);
+            var pages = leaf.Sheet.Front.RenderInstructions
+                .Where(i => i.Type == Ixvera.IFace.Sheelai.ValueType.PdlPage)
+                .Where(i =>
+                {
+                    var centre = Apply(i.Transformation, i.Size.Width * pointsPerMillimetre / 2, i.Size.Height * pointsPerMillimetre / 2);
+                    return Math.Min(origin[0], corner[0]) < centre[0] && centre[0] < Math.Max(origin[0], corner[0])
+                        && Math.Min(origin[1], corner[1]) < centre[1] && centre[1] < Math.Max(origin[1], corner[1]);
+                })
+                .Select(i => i.PdlPageId.ToString()).ToList();
+            return pages.Any() ? $"[{string.Join(" ", pages)}] index {leafFace.ImpositionIndex}" : "blank";
+        }
+
+        private static double[] Apply(Ixvera.IFace.Sheelai.Transformation t, double x, double y)
+        {
+            return new[] { t.A * x + t.C * y + t.Tx, t.B * x + t.D * y + t.Ty };
         }
 
         private class PreviewListener : ISheetListener, ISpreadListener
@@ -170,7 +196,7 @@ namespace Ixvera.Ctlrsvc.Sheela.SheelaHost
 
             public void SheetsCalculated(List<Sheet> sheets, bool done)
             {
-                Console.WriteLine($"  {sheets.Count} sheets: {string.Join(", ", sheets.Select(s => Describe(s.Front)))}; done {done}");
+                Console.WriteLine($"  {sheets.Count} sheets: {string.Join(", ", sheets.Select(s => $"{Describe(s.Front)} #{s.MediaColor:X6}"))}; done {done}");
                 if (done)
                 {
                     _done.Set();
@@ -238,9 +264,15 @@ namespace Ixvera.Ctlrsvc.Sheela.SheelaHost
                 }
             }
 
+            // No page images are at hand: pages and bars show as framed placeholders with their
+            // names, staples as plain bars.
+            var staple = "data:image/svg+xml;base64," + Convert.ToBase64String(Encoding.UTF8.GetBytes(
+                "<svg xmlns='http://www.w3.org/2000/svg' viewBox='0 0 12 2' preserveAspectRatio='none'><rect width='12' height='2'/></svg>"));
+            Renderer.ShowPageMark = true;
+            Renderer.ShowBars = true;
             var mapping = new ContentMapping
             {
-                IdToUrlMap = new Dictionary<string, string>(),
+                IdToUrlMap = new Dictionary<string, string> { { "markref:stitch_front", staple }, { "markref:stitch_back", staple } },
                 PageNumberFontName = "sans-serif",
                 PageNumberFontSize = 12
             };
