@@ -57,13 +57,13 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
         /// <summary>
         /// Gives the SVG canvas size for a spread. With one leaf missing, the present leaf is
         /// doubled along the join. For example, a single 210×297 mm leaf with a 5 mm separation on
-        /// an InsideOut positioning gives 425×297 mm.
+        /// a LeftRight positioning gives 425×297 mm.
         /// </summary>
         private Size CalculateSvgWidthAndHeight(SpreadRendering spread, Length separation)
         {
             Length height = new Length(0d, LengthUnit.MM);
             Length width = new Length(0d, LengthUnit.MM);
-            // Here "vertical" is true for both InsideOut positionings, which place the leaves side
+            // Here "vertical" is true for LeftRight and RightLeft, which place the leaves side
             // by side. All other positionings stack them top to bottom.
             bool vertical = spread.Positioning == SpreadPositioning.LeftRight || spread.Positioning == SpreadPositioning.RightLeft;
             if (spread.First == null && spread.Second != null)
@@ -415,8 +415,8 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
         }
 
         /// <summary>
-        /// The first leaf is turned over, left to right for InsideOut and top to bottom for the
-        /// OutsideIn positionings. The second leaf only gets the conversion to SVG coordinates.
+        /// The first leaf is turned over, left to right for LeftRight and RightLeft and top to bottom for the
+        /// other positionings. The second leaf only gets the conversion to SVG coordinates.
         /// </summary>
         private XmlAttribute TransformationForLo(Size faceSize, SpreadPositioning spreadPositioning, XmlDocument doc)
         {
