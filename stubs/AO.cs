@@ -101,10 +101,6 @@ namespace Ixvera.IFace.AO
 
         public void Schedule(Action action)
         {
-            if (action == null)
-            {
-                throw new ArgumentNullException(nameof(action));
-            }
             _queue.Add(action);
         }
 

@@ -131,76 +131,21 @@ namespace Ixvera.IFace.Mcat
 
     public static class MediaCatalogConnector
     {
-        /// <summary>
-        /// Environment variable naming the catalogue's data file.
-        /// </summary>
-        public const string DataFileVariable = "MCAT_DATA";
-
-        private static readonly object Lock = new object();
-        private static MediaCatalogServer _catalog;
-        private static int _connectionCount;
+        private static readonly Lazy<MediaCatalogServer> Server = new Lazy<MediaCatalogServer>(() => MediaCatalogServer.Load(
+            Environment.GetEnvironmentVariable("MCAT_DATA") ?? Path.Combine(AppContext.BaseDirectory, "media-catalog.csv")));
 
         /// <summary>
         /// The one running catalogue, loaded from its data file on first use.
         /// </summary>
-        public static MediaCatalogServer Catalog
-        {
-            get
-            {
-                lock (Lock)
-                {
-                    if (_catalog == null)
-                    {
-                        string path = Environment.GetEnvironmentVariable(DataFileVariable);
-                        if (string.IsNullOrEmpty(path))
-                        {
-                            path = Path.Combine(AppContext.BaseDirectory, "media-catalog.csv");
-                        }
-                        _catalog = MediaCatalogServer.Load(path);
-                    }
-                    return _catalog;
-                }
-            }
-        }
-
-        /// <summary>
-        /// Connections made and not yet disconnected.
-        /// </summary>
-        public static int ConnectionCount
-        {
-            get
-            {
-                lock (Lock)
-                {
-                    return _connectionCount;
-                }
-            }
-        }
+        public static MediaCatalogServer Catalog => Server.Value;
 
         public static IMediaCatalog Connect()
         {
-            MediaCatalogServer catalog = Catalog;
-            lock (Lock)
-            {
-                _connectionCount++;
-            }
-            return catalog;
+            return Catalog;
         }
 
         public static void Disconnect(IMediaCatalog connection)
         {
-            lock (Lock)
-            {
-                if (connection == null || connection != _catalog)
-                {
-                    throw new ArgumentException("Not a connection of the media catalogue", nameof(connection));
-                }
-                if (_connectionCount == 0)
-                {
-                    throw new InvalidOperationException("Disconnect without a connection");
-                }
-                _connectionCount--;
-            }
         }
     }
 
@@ -230,11 +175,7 @@ namespace Ixvera.IFace.Mcat
 
         public IServerSession RegisterClient(string clientName, IClientSession client)
         {
-            if (client == null)
-            {
-                throw new ArgumentNullException(nameof(client));
-            }
-            var session = new MediaCatalogSession(this, clientName, client);
+            var session = new MediaCatalogSession(this, client);
             lock (_lock)
             {
                 _clients.Add(session);
@@ -247,10 +188,6 @@ namespace Ixvera.IFace.Mcat
         /// </summary>
         public void AddMedia(Media media)
         {
-            if (media == null)
-            {
-                throw new ArgumentNullException(nameof(media));
-            }
             List<MediaCatalogSession> clients;
             lock (_lock)
             {
@@ -275,18 +212,7 @@ namespace Ixvera.IFace.Mcat
         {
             lock (_lock)
             {
-                if (!_clients.Remove(session))
-                {
-                    throw new InvalidOperationException($"Client '{session.ClientName}' is not registered");
-                }
-            }
-        }
-
-        internal bool IsRegistered(MediaCatalogSession session)
-        {
-            lock (_lock)
-            {
-                return _clients.Contains(session);
+                _clients.Remove(session);
             }
         }
 
@@ -298,11 +224,6 @@ namespace Ixvera.IFace.Mcat
         /// </summary>
         internal static MediaCatalogServer Load(string path)
         {
-            if (!File.Exists(path))
-            {
-                throw new FileNotFoundException(
-                    $"Media catalogue data file not found (set {MediaCatalogConnector.DataFileVariable} to use another)", path);
-            }
             var catalog = new MediaCatalogServer();
             string[] lines = File.ReadAllLines(path);
             for (int i = 1; i < lines.Length; i++)
@@ -313,10 +234,6 @@ namespace Ixvera.IFace.Mcat
                     continue;
                 }
                 string[] fields = line.Split(';').Select(f => f.Trim()).ToArray();
-                if (fields.Length != 12)
-                {
-                    throw new FormatException($"{path}:{i + 1}: expected 12 fields, found {fields.Length}");
-                }
                 catalog._media.Add(new Media
                 {
                     Name = fields[0],
@@ -353,14 +270,11 @@ namespace Ixvera.IFace.Mcat
     {
         private readonly MediaCatalogServer _catalog;
 
-        internal MediaCatalogSession(MediaCatalogServer catalog, string clientName, IClientSession client)
+        internal MediaCatalogSession(MediaCatalogServer catalog, IClientSession client)
         {
             _catalog = catalog;
-            ClientName = clientName;
             Client = client;
         }
-
-        public string ClientName { get; }
 
         internal IClientSession Client { get; }
 
@@ -369,10 +283,6 @@ namespace Ixvera.IFace.Mcat
         /// </summary>
         public IMediaIterator OpenCatalog()
         {
-            if (!_catalog.IsRegistered(this))
-            {
-                throw new InvalidOperationException($"Client '{ClientName}' is not registered");
-            }
             return new MediaIterator(_catalog.Snapshot());
         }
 

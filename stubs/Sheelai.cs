@@ -82,34 +82,16 @@ namespace Ixvera.IFace.Sheelai
     /// </summary>
     public static class SheelaServerConnector
     {
-        private static readonly object Lock = new object();
-        private static ISheelaServer _server;
+        private static volatile ISheelaServer _server;
 
-        /// <summary>
-        /// Registers the service; a second, different server is refused until the first unregisters.
-        /// </summary>
         public static void RegisterServer(ISheelaServer server)
         {
-            if (server == null)
-            {
-                throw new ArgumentNullException(nameof(server));
-            }
-            lock (Lock)
-            {
-                if (_server != null && _server != server)
-                {
-                    throw new InvalidOperationException("Another Sheela server is already registered");
-                }
-                _server = server;
-            }
+            _server = server;
         }
 
         public static void UnregisterServer()
         {
-            lock (Lock)
-            {
-                _server = null;
-            }
+            _server = null;
         }
 
         /// <summary>
@@ -117,15 +99,7 @@ namespace Ixvera.IFace.Sheelai
         /// </summary>
         public static IServerSession Connect(string clientName)
         {
-            ISheelaServer server;
-            lock (Lock)
-            {
-                server = _server;
-            }
-            if (server == null)
-            {
-                throw new InvalidOperationException("No Sheela server is registered");
-            }
+            var server = _server ?? throw new InvalidOperationException("No Sheela server is registered");
             return server.CreateServerSession(clientName);
         }
     }

@@ -35,21 +35,15 @@ namespace Ixvera.IFace.Systemconfig
 
     public static class SystemConfigConnector
     {
-        private static readonly object Lock = new object();
         private static readonly SystemConfigServer Server = new SystemConfigServer();
-        private static int _connectionCount;
         private static int _registeredClientCount;
         private static int _printerConfigurationReads;
-        private static volatile bool _duplexTabPrintingSupported = ReadSetting("SYSTEMCONFIG_DUPLEX_TAB_PRINTING");
 
         /// <summary>
         /// The printer's answer to IsDuplexTabPrintingSupported for configurations read from now on.
         /// </summary>
-        public static bool DuplexTabPrintingSupported
-        {
-            get { return _duplexTabPrintingSupported; }
-            set { _duplexTabPrintingSupported = value; }
-        }
+        public static bool DuplexTabPrintingSupported { get; set; } =
+            Environment.GetEnvironmentVariable("SYSTEMCONFIG_DUPLEX_TAB_PRINTING")?.Trim().ToLowerInvariant() is "1" or "true";
 
         /// <summary>
         /// Number of GetPrinterConfiguration calls so far.
@@ -61,128 +55,54 @@ namespace Ixvera.IFace.Systemconfig
         /// </summary>
         public static int RegisteredClientCount => Volatile.Read(ref _registeredClientCount);
 
-        /// <summary>
-        /// Connections made and not yet disconnected.
-        /// </summary>
-        public static int ConnectionCount => Volatile.Read(ref _connectionCount);
-
         public static ISystemConfig Connect()
         {
-            lock (Lock)
-            {
-                _connectionCount++;
-            }
             return Server;
         }
 
         public static void Disconnect(ISystemConfig connection)
         {
-            if (connection != Server)
+        }
+
+        private class SystemConfigServer : ISystemConfig
+        {
+            public IServerSession RegisterClient(string clientName)
             {
-                throw new ArgumentException("Not a connection of this system configuration server", nameof(connection));
-            }
-            lock (Lock)
-            {
-                if (_connectionCount == 0)
-                {
-                    throw new InvalidOperationException("Disconnect without a connection");
-                }
-                _connectionCount--;
+                Interlocked.Increment(ref _registeredClientCount);
+                return new SystemConfigSession();
             }
         }
 
-        internal static void ClientRegistered()
+        private class SystemConfigSession : IServerSession
         {
-            Interlocked.Increment(ref _registeredClientCount);
-        }
-
-        internal static void ClientUnregistered()
-        {
-            Interlocked.Decrement(ref _registeredClientCount);
-        }
-
-        internal static void PrinterConfigurationRead()
-        {
-            Interlocked.Increment(ref _printerConfigurationReads);
-        }
-
-        private static bool ReadSetting(string variable)
-        {
-            string value = Environment.GetEnvironmentVariable(variable);
-            return value != null
-                && (value.Trim() == "1" || value.Trim().Equals("true", StringComparison.OrdinalIgnoreCase));
-        }
-    }
-
-    /// <summary>
-    /// The system configuration server that SystemConfigConnector connects to.
-    /// </summary>
-    public class SystemConfigServer : ISystemConfig
-    {
-        internal SystemConfigServer()
-        {
-        }
-
-        public IServerSession RegisterClient(string clientName)
-        {
-            if (string.IsNullOrEmpty(clientName))
+            public IPrinterConfiguration GetPrinterConfiguration()
             {
-                throw new ArgumentException("A client needs a name", nameof(clientName));
+                Interlocked.Increment(ref _printerConfigurationReads);
+                return new PrinterConfiguration(DuplexTabPrintingSupported);
             }
-            SystemConfigConnector.ClientRegistered();
-            return new SystemConfigSession(clientName);
-        }
-    }
 
-    public class SystemConfigSession : IServerSession
-    {
-        private bool _registered = true;
-
-        internal SystemConfigSession(string clientName)
-        {
-            ClientName = clientName;
-        }
-
-        public string ClientName { get; }
-
-        public IPrinterConfiguration GetPrinterConfiguration()
-        {
-            CheckRegistered();
-            SystemConfigConnector.PrinterConfigurationRead();
-            return new PrinterConfiguration(SystemConfigConnector.DuplexTabPrintingSupported);
-        }
-
-        public void UnregisterClient()
-        {
-            CheckRegistered();
-            _registered = false;
-            SystemConfigConnector.ClientUnregistered();
-        }
-
-        private void CheckRegistered()
-        {
-            if (!_registered)
+            public void UnregisterClient()
             {
-                throw new InvalidOperationException($"Client '{ClientName}' is not registered");
+                Interlocked.Decrement(ref _registeredClientCount);
             }
         }
-    }
 
-    /// <summary>
-    /// The printer configuration as read at one moment.
-    /// </summary>
-    public class PrinterConfiguration : IPrinterConfiguration
-    {
-        private readonly bool _duplexTabPrintingSupported;
-
-        internal PrinterConfiguration(bool duplexTabPrintingSupported)
+        /// <summary>
+        /// The printer configuration as read at one moment.
+        /// </summary>
+        private class PrinterConfiguration : IPrinterConfiguration
         {
-            _duplexTabPrintingSupported = duplexTabPrintingSupported;
-        }
+            private readonly bool _duplexTabPrintingSupported;
 
-        public bool IsDuplexTabPrintingSupported()
-        {
-            return _duplexTabPrintingSupported;
+            internal PrinterConfiguration(bool duplexTabPrintingSupported)
+            {
+                _duplexTabPrintingSupported = duplexTabPrintingSupported;
+            }
+
+            public bool IsDuplexTabPrintingSupported()
+            {
+                return _duplexTabPrintingSupported;
+            }
         }
     }
 }
