@@ -82,7 +82,7 @@ namespace Ixvera.Ctlrsvc.Sheela.Lib
                 SheetFace = sheetFace,
                 Transformation = info.Transformation,
                 Size = info.Size,
-                LeafShape = sheet.MediaDescription.SheetShapePath(info.Size, 0)
+                LeafShape = sheet.MediaDescription.SheetShapePath(info.Size, sheet.TabIndex)
             };
         }
 

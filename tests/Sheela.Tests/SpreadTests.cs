@@ -12,8 +12,11 @@ namespace Sheela.Tests
         [Fact]
         public void FourDuplexPagesBoundLeftGiveReadingSpreads()
         {
-            var deliverset = Jobs.Session().OpenJobForPrinting(1, new JobSettings()).OpenDeliverset(new DeliversetSettings());
-            var page = Jobs.Page(Jobs.Content());
+            var tab = Jobs.A4("A4 Tab");
+            tab.Tab = MediaTab.OnTab;
+            tab.CycleLength = 5;
+            var deliverset = Jobs.Session(true).OpenJobForPrinting(1, new JobSettings()).OpenDeliverset(new DeliversetSettings());
+            var page = Jobs.Page(Jobs.Content(), tab);
             var spreads = new List<Spread>();
 
             deliverset.AddPdlPage(page, 1);
@@ -30,6 +33,9 @@ namespace Sheela.Tests
             Assert.Equal(SpreadAvailability.NotAvailable, deliverset.GetNextSpread().SpreadAvailability);
             Assert.Equal(new[] { "-|1@0", "2@1|3@2", "4@3|-" }, spreads.Select(Describe));
             Assert.All(spreads, s => Assert.Equal(SpreadPositioning.LeftRight, s.Positioning));
+            // Each leaf keeps its own sheet's tab position.
+            Assert.All(spreads.SelectMany(s => new[] { s.FirstLeafFace, s.SecondLeafFace }).Where(f => f != null),
+                f => Assert.Equal(f.Leaf.Sheet.SheetShapePath, f.Leaf.LeafShapePath));
         }
 
         [Fact]

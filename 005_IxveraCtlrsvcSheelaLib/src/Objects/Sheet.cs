@@ -25,6 +25,11 @@ namespace Ixvera.Ctlrsvc.Sheela.Lib.Objects
         public string SheetShapePath { get; }
 
         /// <summary>
+        /// The position of the sheet's tab in the media's tab cycle (0 for media with no tab).
+        /// </summary>
+        public int TabIndex { get; }
+
+        /// <summary>
         /// Orientation and binding of the pages on this sheet, taken from the page that opened it.
         /// </summary>
         public ContentOrientation ContentOrientation { get; }
@@ -65,6 +70,7 @@ namespace Ixvera.Ctlrsvc.Sheela.Lib.Objects
             DeliversetSettings = deliversetSettings;
             var portrait = media.Size.Width < media.Size.Height ? media.Size : media.Size.Swapped();
             Size = MediaFeedEdge == MediaFeedEdge.LEF ? portrait.Swapped() : portrait;
+            TabIndex = tabIndex;
             SheetShapePath = media.SheetShapePath(Size, tabIndex);
             ContentOrientation = openingPage?.ContentOrientation ?? ContentOrientation.Portrait;
             BindingEdge = openingPage?.Content?.BindingEdge ?? BindingEdge.Left;
