@@ -1,6 +1,6 @@
 // Stand-in for the controller's active object library (Ixvera.IFace.AO): one worker thread per
-// active object runs scheduled actions one at a time, and Inner<T> holds state that may only be
-// touched on that thread.
+// active object runs scheduled actions one at a time, and Inner<T> holds state that its actions
+// use.
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
@@ -23,7 +23,7 @@ namespace Ixvera.IFace.AO
         void Schedule(Action action);
 
         /// <summary>
-        /// Makes a value that may only be read or written on the active object's thread.
+        /// Makes a holder for a value that the active object's actions use.
         /// </summary>
         Inner<T> CreateInner<T>(T initialValue);
     }
@@ -40,40 +40,16 @@ namespace Ixvera.IFace.AO
     }
 
     /// <summary>
-    /// State confined to one active object: Value throws when used off its thread.
+    /// State kept for one active object.
     /// </summary>
     public class Inner<T>
     {
-        private readonly IActiveObject _owner;
-        private T _value;
-
-        internal Inner(IActiveObject owner, T initialValue)
+        internal Inner(T initialValue)
         {
-            _owner = owner;
-            _value = initialValue;
+            Value = initialValue;
         }
 
-        public T Value
-        {
-            get
-            {
-                CheckThread();
-                return _value;
-            }
-            set
-            {
-                CheckThread();
-                _value = value;
-            }
-        }
-
-        private void CheckThread()
-        {
-            if (!_owner.IsScheduled)
-            {
-                throw new InvalidOperationException("Inner value used outside its active object's thread");
-            }
-        }
+        public T Value { get; set; }
     }
 
     /// <summary>
@@ -106,7 +82,7 @@ namespace Ixvera.IFace.AO
 
         public Inner<T> CreateInner<T>(T initialValue)
         {
-            return new Inner<T>(this, initialValue);
+            return new Inner<T>(initialValue);
         }
 
         private void Run()

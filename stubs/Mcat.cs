@@ -42,10 +42,6 @@ namespace Ixvera.IFace.Mcat
     /// </summary>
     public enum SpecialMediaId
     {
-        DefaultMedia,
-        FrontCoverMedia,
-        BackCoverMedia,
-        InsertMedia
     }
 
     /// <summary>
@@ -122,11 +118,6 @@ namespace Ixvera.IFace.Mcat
         public bool IsInsert { get; set; }
         public int CycleLength { get; set; }
         public int PunchCount { get; set; }
-
-        public override string ToString()
-        {
-            return $"Media<{Name}, {Type}, {ColorName}, {Width}x{Length}um, {Weight}g>";
-        }
     }
 
     public static class MediaCatalogConnector
@@ -160,17 +151,6 @@ namespace Ixvera.IFace.Mcat
 
         internal MediaCatalogServer()
         {
-        }
-
-        public int RegisteredClientCount
-        {
-            get
-            {
-                lock (_lock)
-                {
-                    return _clients.Count;
-                }
-            }
         }
 
         public IServerSession RegisterClient(string clientName, IClientSession client)

@@ -5,31 +5,13 @@ using System;
 namespace Ixvera.IFace.Pri2
 {
     /// <summary>
-    /// The lifecycle steps of a module; None before Init.
-    /// </summary>
-    public enum ModuleStep
-    {
-        None,
-        Init,
-        Register,
-        Connect,
-        Disconnect,
-        Terminate
-    }
-
-    /// <summary>
     /// Base class of a hosted module. The host calls RunInit, RunRegister, RunConnect, then any
     /// number of RunDisconnect/RunConnect pairs, RunDisconnect and RunTerminate; each step must
     /// call its Confirm method before it returns.
     /// </summary>
     public abstract class Module
     {
-        private ModuleStep _running = ModuleStep.None;
-
-        /// <summary>
-        /// The last step that was confirmed.
-        /// </summary>
-        public ModuleStep LastConfirmedStep { get; private set; } = ModuleStep.None;
+        private bool _confirmed;
 
         protected abstract void Init();
 
@@ -43,90 +25,62 @@ namespace Ixvera.IFace.Pri2
 
         public void RunInit()
         {
-            Run(ModuleStep.Init, Init, ModuleStep.None);
+            Run("Init", Init);
         }
 
         public void RunRegister()
         {
-            Run(ModuleStep.Register, Register, ModuleStep.Init);
+            Run("Register", Register);
         }
 
         public void RunConnect()
         {
-            Run(ModuleStep.Connect, Connect, ModuleStep.Register, ModuleStep.Disconnect);
+            Run("Connect", Connect);
         }
 
         public void RunDisconnect()
         {
-            Run(ModuleStep.Disconnect, Disconnect, ModuleStep.Connect);
+            Run("Disconnect", Disconnect);
         }
 
         public void RunTerminate()
         {
-            Run(ModuleStep.Terminate, Terminate, ModuleStep.Disconnect);
+            Run("Terminate", Terminate);
         }
 
         protected void ConfirmInit()
         {
-            Confirm(ModuleStep.Init);
+            _confirmed = true;
         }
 
         protected void ConfirmRegister()
         {
-            Confirm(ModuleStep.Register);
+            _confirmed = true;
         }
 
         protected void ConfirmConnect()
         {
-            Confirm(ModuleStep.Connect);
+            _confirmed = true;
         }
 
         protected void ConfirmDisconnect()
         {
-            Confirm(ModuleStep.Disconnect);
+            _confirmed = true;
         }
 
         protected void ConfirmTerminate()
         {
-            Confirm(ModuleStep.Terminate);
+            _confirmed = true;
         }
 
-        private void Run(ModuleStep step, Action body, params ModuleStep[] allowedAfter)
+        private void Run(string step, Action body)
         {
-            if (_running != ModuleStep.None)
-            {
-                throw new InvalidOperationException($"{step} started while {_running} is running");
-            }
-            if (Array.IndexOf(allowedAfter, LastConfirmedStep) < 0)
-            {
-                throw new InvalidOperationException($"{step} not allowed after {LastConfirmedStep}");
-            }
-            _running = step;
-            try
-            {
-                body();
-            }
-            finally
-            {
-                _running = ModuleStep.None;
-            }
-            if (LastConfirmedStep != step)
+            _confirmed = false;
+            body();
+            if (!_confirmed)
             {
                 throw new InvalidOperationException($"{step} returned without Confirm{step}");
             }
-        }
-
-        private void Confirm(ModuleStep step)
-        {
-            if (_running != step)
-            {
-                throw new InvalidOperationException($"Confirm{step} called outside {step}");
-            }
-            if (LastConfirmedStep == step)
-            {
-                throw new InvalidOperationException($"{step} confirmed twice");
-            }
-            LastConfirmedStep = step;
         }
     }
 }

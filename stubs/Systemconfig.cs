@@ -3,7 +3,6 @@
 // duplex printing on tab media, is a property of this stand-in, initialised from the environment
 // variable SYSTEMCONFIG_DUPLEX_TAB_PRINTING ("true" or "1" for true).
 using System;
-using System.Threading;
 
 namespace Ixvera.IFace.Systemconfig
 {
@@ -36,24 +35,12 @@ namespace Ixvera.IFace.Systemconfig
     public static class SystemConfigConnector
     {
         private static readonly SystemConfigServer Server = new SystemConfigServer();
-        private static int _registeredClientCount;
-        private static int _printerConfigurationReads;
 
         /// <summary>
         /// The printer's answer to IsDuplexTabPrintingSupported for configurations read from now on.
         /// </summary>
         public static bool DuplexTabPrintingSupported { get; set; } =
             Environment.GetEnvironmentVariable("SYSTEMCONFIG_DUPLEX_TAB_PRINTING")?.Trim().ToLowerInvariant() is "1" or "true";
-
-        /// <summary>
-        /// Number of GetPrinterConfiguration calls so far.
-        /// </summary>
-        public static int PrinterConfigurationReads => Volatile.Read(ref _printerConfigurationReads);
-
-        /// <summary>
-        /// Clients registered and not yet unregistered.
-        /// </summary>
-        public static int RegisteredClientCount => Volatile.Read(ref _registeredClientCount);
 
         public static ISystemConfig Connect()
         {
@@ -68,7 +55,6 @@ namespace Ixvera.IFace.Systemconfig
         {
             public IServerSession RegisterClient(string clientName)
             {
-                Interlocked.Increment(ref _registeredClientCount);
                 return new SystemConfigSession();
             }
         }
@@ -77,13 +63,11 @@ namespace Ixvera.IFace.Systemconfig
         {
             public IPrinterConfiguration GetPrinterConfiguration()
             {
-                Interlocked.Increment(ref _printerConfigurationReads);
                 return new PrinterConfiguration(DuplexTabPrintingSupported);
             }
 
             public void UnregisterClient()
             {
-                Interlocked.Decrement(ref _registeredClientCount);
             }
         }
 

@@ -8,8 +8,6 @@ namespace Ixvera.Ctlrsvc.Sheela.Lib.Objects
     public class Content
     {
         public Rectangle TrimBox { get; }
-        public Rectangle MediaBox { get; }
-        public Rectangle BleedBox { get; }
         public Rectangle MarginErase { get; }
         public Size ContentSize { get; }
         public BindingEdge BindingEdge { get; }
@@ -24,8 +22,6 @@ namespace Ixvera.Ctlrsvc.Sheela.Lib.Objects
             Zooming zooming)
         {
             TrimBox = trimBox;
-            MediaBox = mediaBox;
-            BleedBox = bleedBox;
             MarginErase = marginErase;
             ContentSize = contentSize;
             BindingEdge = bindingEdge;

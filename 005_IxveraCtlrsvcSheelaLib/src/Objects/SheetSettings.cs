@@ -10,7 +10,6 @@ namespace Ixvera.Ctlrsvc.Sheela.Lib.Objects
         public MediaFeedEdge MediaFeedEdge { get; }
         public MediaDescription MediaDescription { get; }
         public MediaSource MediaSource { get; }
-        public ContentOrientation ContentOrientation { get; }
         public Punching Punching { get; }
         public Folding? Folding { get; }
         public Translation FrontImpositionOffset { get; }
@@ -24,7 +23,6 @@ namespace Ixvera.Ctlrsvc.Sheela.Lib.Objects
             MediaFeedEdge = mediaFeedEdge;
             MediaDescription = mediaDescription;
             MediaSource = mediaSource;
-            ContentOrientation = contentOrientation;
             Punching = punching;
             Folding = folding;
             FrontImpositionOffset = frontImpositionOffset;
