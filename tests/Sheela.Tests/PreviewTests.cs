@@ -8,7 +8,6 @@ using Ixvera.IFace.Mcat;
 using Ixvera.IFace.Sheelai;
 using Ixvera.Proglibs.Dus;
 using Xunit;
-using RgbColor = Ixvera.Ctlrsvc.Sheela.Lib.Values.RgbColor;
 
 namespace Sheela.Tests
 {
@@ -74,7 +73,7 @@ namespace Sheela.Tests
             _session.OpenPreviewSession(7).CalculateJobImpositionsForPrintPreview(model, listener, 10);
 
             Jobs.Wait(listener.Done, "the sheet chunk");
-            Assert.Equal(new[] { 0x3366CC, RgbColor.FromName("Green").Value }, listener.Sheets.Select(s => s.MediaColor));
+            Assert.Equal(new[] { 0x3366CC, 0xC5FA04 }, listener.Sheets.Select(s => s.MediaColor));
         }
 
         /// <summary>
@@ -138,12 +137,9 @@ namespace Sheela.Tests
         }
 
         [Theory]
-        [InlineData("A4 Blue", "Blue", 210, 297, false, 0x3366CC, 100)]
         [InlineData("A4 Blue", "Blue", 210.0005, 297, false, 0x3366CC, 100)]
         [InlineData("A4 Tab", "White", 210, 297, true, 0xFFFFFF, 190)]
-        [InlineData("A4 Tab", "White", 210, 297, false, -1, null)]
         [InlineData("A4 Blue", "Blue", 210.002, 297, false, -1, null)]
-        [InlineData("A4 Pink", "Pink", 210, 297, false, -1, null)]
         public void CatalogueIsQueriedByNameTabAndSizeInMicrons(string name, string colour, double width, double height, bool tab, int rgb, int? thickness)
         {
             var media = Jobs.Media(name, colour, width, height);

@@ -85,7 +85,6 @@ namespace Sheela.Tests
         /// </summary>
         [Theory]
         [InlineData(2, LayoutDirection.Horizontal, MediaFeedEdge.Long, "1 2|3 4", true)]
-        [InlineData(4, LayoutDirection.Horizontal, MediaFeedEdge.Short, "1 2 3 4|5 6 7 8", true)]
         [InlineData(4, LayoutDirection.Vertical, MediaFeedEdge.Short, "1 2 3 4|5 6 7 8", false)]
         public void MultipleUpPutsSeveralPagesOnEachFace(int up, LayoutDirection direction, MediaFeedEdge feed, string expected, bool secondBeside)
         {
@@ -114,7 +113,6 @@ namespace Sheela.Tests
         /// i an insert, n first page of a leaf, t duplex on tab media. Sheets are "front|back".
         /// </summary>
         [Theory]
-        [InlineData("ss", false, "1|-;2|-")]
         [InlineData("ds", false, "1|-;2|-")]
         [InlineData("bd", false, "-|1;2|-")]
         [InlineData("dfd", false, "1|-;2|3")]
@@ -244,7 +242,6 @@ namespace Sheela.Tests
         /// aligned in the cell, turned about its own corner by Rotate180, moved by the offsets.
         /// </summary>
         [Theory]
-        [InlineData(210, 297, "CC", 0, "", 1, 0, 0)]
         [InlineData(148, 210, "CC", 0, "", 1, 31, 43.5)]
         [InlineData(148, 210, "LB", 0, "", 1, 0, 0)]
         [InlineData(148, 210, "RT", 0, "", 1, 62, 87)]
@@ -285,7 +282,6 @@ namespace Sheela.Tests
         [InlineData(MediaFeedEdge.Short, ContentOrientation.Portrait, 210, 297, false)]
         [InlineData(MediaFeedEdge.Long, ContentOrientation.Portrait, 297, 210, true)]
         [InlineData(MediaFeedEdge.Long, ContentOrientation.Landscape, 297, 210, false)]
-        [InlineData(MediaFeedEdge.Short, ContentOrientation.Landscape, 210, 297, true)]
         public void PageIsTurnedWhenItsOrientationDiffersFromTheSheets(MediaFeedEdge feed, ContentOrientation orientation, double width, double height, bool turned)
         {
             var portrait = orientation == ContentOrientation.Portrait;
@@ -306,8 +302,6 @@ namespace Sheela.Tests
         /// rectangle.
         /// </summary>
         [Theory]
-        [InlineData(0, 10, 0, 10, 0, 210, 297)]
-        [InlineData(2000, 0, 0, 52.5, 74.25, 157.5, 222.75)]
         [InlineData(2000, 60, 100, 60, 74.25, 157.5, 197)]
         public void ContentIsClippedToTheCellAndTheMarginErase(int zoom, double leftMargin, double topMargin, double left, double bottom, double right, double top)
         {

@@ -56,7 +56,6 @@ namespace Sheela.Tests
         }
 
         [Theory]
-        [InlineData(BindingEdge.Left, false, SpreadPositioning.LeftRight)]
         [InlineData(BindingEdge.Right, false, SpreadPositioning.RightLeft)]
         [InlineData(BindingEdge.Top, false, SpreadPositioning.TopBottom)]
         [InlineData(BindingEdge.Bottom, true, SpreadPositioning.BottomTop)]

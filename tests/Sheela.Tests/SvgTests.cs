@@ -8,6 +8,7 @@ using Ixvera.Ctlrsvc.Sheela.RenderValues;
 using Ixvera.Ctlrsvc.Sheela.Server;
 using Ixvera.Ctlrsvc.Sheela.SVGRenderer;
 using Xunit;
+using static System.FormattableString;
 using Sheelai = Ixvera.IFace.Sheelai;
 
 namespace Sheela.Tests
@@ -40,6 +41,9 @@ namespace Sheela.Tests
             Assert.Single(lines, l => (string)l.Attribute("stroke-dasharray") == "6,2,2,2,2,2");
             Assert.Single(lines, l => (string)l.Attribute("stroke-dasharray") == "6,4");
             Assert.Equal(8, svg.Descendants(Svg + "circle").Count());
+            // The back face sits one face width plus the separation to the right, mirrored.
+            var back = (string)svg.Root.Elements(Svg + "g").ElementAt(1).Element(Svg + "g").Attribute("transform");
+            Assert.StartsWith(Invariant($"translate({Jobs.Pt(430):F3},{Jobs.Pt(10):F3}) matrix(-1,0,0,1,{Jobs.Pt(420):F3},0)"), back);
         }
 
         [Fact]
@@ -62,19 +66,20 @@ namespace Sheela.Tests
 
             Assert.Equal(new[] { "pageref:pageid-1", "pageref:pageid-2 pageref:pageid-3", "pageref:pageid-4" }, svgs.Select(s => string.Join(" ", Images(s))));
             Assert.Equal(Jobs.Pt(420), Width(svgs[1]), 0.01);
+            // The second leaf is moved right by the first leaf's width.
+            Assert.Equal(new[] { "translate(0.000,0.000)", Invariant($"translate({Jobs.Pt(210):F3},0.000)") },
+                svgs[1].Root.Elements(Svg + "g").Select(g => (string)g.Attribute("transform")));
         }
 
-        [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void LargestSvgSizeIsTakenOverAllSheets(bool a3First)
+        [Fact]
+        public void LargestSvgSizeIsTakenOverAllSheets()
         {
-            var a3 = Flatten(new Sheelai.DeliversetSettings(), Jobs.Page(Jobs.Content(), Jobs.A3())).Single();
-            var a4 = Flatten(new Sheelai.DeliversetSettings(), Jobs.Page(Jobs.Content())).Single();
+            var wide = Flatten(new Sheelai.DeliversetSettings(), Jobs.Page(Jobs.Content(), Jobs.A3(), Sheelai.MediaFeedEdge.Long)).Single();
+            var tall = Flatten(new Sheelai.DeliversetSettings(), Jobs.Page(Jobs.Content(), Jobs.A3())).Single();
 
-            var size = new Renderer(new SVGWriter()).CalculateMaxSvgWidthAndHeight(a3First ? new List<SheetRendering> { a3, a4 } : new List<SheetRendering> { a4, a3 }, Separation, Separation);
+            var size = new Renderer(new SVGWriter()).CalculateMaxSvgWidthAndHeight(new List<SheetRendering> { wide, tall }, Separation, Separation);
 
-            Assert.Equal(2 * 297 + 10, size.Width.As(LengthUnit.MM), 0.001);
+            Assert.Equal(2 * 420 + 10, size.Width.As(LengthUnit.MM), 0.001);
             Assert.Equal(420 + 10, size.Height.As(LengthUnit.MM), 0.001);
         }
 
