@@ -241,8 +241,7 @@ namespace Ixvera.Ctlrsvc.Sheela.Lib.Values
         /// </summary>
         public Transformation Translate(Translation translation)
         {
-            // The cast to double gives the raw value in its own unit, not points. That is only
-            // correct when the translation is already in PT.
+            // The cast to double converts each length to points, whatever its unit.
             return this * new Transformation(1.0, 0.0, 0.0, 1.0, (double)translation.X, (double)translation.Y);
         }
 
