@@ -174,20 +174,25 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
             // separator a dot whatever the caller's culture is. The previous culture is returned
             // so that it can be put back after writing.
             CultureInfo backupCulture = BackupAndSetCulture();
+            try
+            {
+                var svg = new XmlDocument();
+                var sizeHeightAndWidth = CalculateSvgWidthAndHeight(sheet, separationOverX, separationOverY);
+                var svgElement = SVGWriter.CreateElementSvg(svg, sizeHeightAndWidth);
+                svgElement.AppendChild(AddFilterDefinitions(svg, mapping));
 
-            var svg = new XmlDocument();
-            var sizeHeightAndWidth = CalculateSvgWidthAndHeight(sheet, separationOverX, separationOverY);
-            var svgElement = SVGWriter.CreateElementSvg(svg, sizeHeightAndWidth);
-            svgElement.AppendChild(AddFilterDefinitions(svg, mapping));
+                RenderFaceOfSheet(Face.Front, sheet.Front, svg, svgElement, separationOverX, separationOverY);
+                RenderFaceOfSheet(Face.Back, sheet.Back, svg, svgElement, separationOverX, separationOverY);
 
-            RenderFaceOfSheet(Face.Front, sheet.Front, svg, svgElement, separationOverX, separationOverY);
-            RenderFaceOfSheet(Face.Back, sheet.Back, svg, svgElement, separationOverX, separationOverY);
-
-            // The document is serialized while the invariant culture is still set, and the culture
-            // is restored only afterwards.
-            Stream result = WriteXmlToStream(svg);
-            RestoreCulture(backupCulture);
-            return result;
+                // The document is serialized while the invariant culture is still set, and the culture
+                // is restored only afterwards.
+                Stream result = WriteXmlToStream(svg);
+                return result;
+            }
+            finally
+            {
+                RestoreCulture(backupCulture);
+            }
         }
 
         /// <summary>
@@ -248,8 +253,8 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
                 spread.First.SheetFace = null;
                 // faceSecondSize is the size of the first leaf, or the size of the second when the
                 // first is empty. It is used as the shift that places the second leaf beyond the
-                // first one.
-                faceSecondSize = spread.Second.Size;
+                // first one. A missing second leaf gives a zero shift, as its empty stand-in would.
+                faceSecondSize = spread.Second?.Size ?? new Size(Length.ZeroMM, Length.ZeroMM);
             }
             else
             {
@@ -277,32 +282,38 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
             ColorOrInfoBar.ShowAsBlackAndWhite = mapping.ShowAsBlackAndWhite;
 
             var culture = BackupAndSetCulture();
-            var svg = new XmlDocument();
-            // The separation only counts when ShowSeparate is set. Otherwise the two leaves touch.
-            Length separation = spread.ShowSeparate ? spreadSeperation : Length.ZeroMM;
-            var size = CalculateSvgWidthAndHeight(spread, separation);
-            var svgElement = SVGWriter.CreateElementSvg(svg, size);
-            svgElement.AppendChild(AddFilterDefinitions(svg, mapping));
-
-            var firstInSpread = RenderSpreadPart(spread.First, TranslationForLo(faceFirstSize, spread.First.Size, spread.Positioning, separation), TransformationForLo(spread.First.Size, spread.Positioning, svg), svg);
-            var secondInSpread = RenderSpreadPart(spread.Second, TranslationForHi(faceSecondSize, spread.Second.Size, spread.Positioning, separation), TransformationForHi(spread.Second.Size, svg), svg);
-
-            // With vertical positionings the second leaf is appended first, so the first leaf is
-            // painted on top where the two overlap.
-            if (spread.Positioning == SpreadPositioning.BottomTop || spread.Positioning == SpreadPositioning.RightLeft)
+            try
             {
-                svgElement.AppendChild(secondInSpread);
-                svgElement.AppendChild(firstInSpread);
-            }
-            else
-            {
-                svgElement.AppendChild(firstInSpread);
-                svgElement.AppendChild(secondInSpread);
-            }
+                var svg = new XmlDocument();
+                // The separation only counts when ShowSeparate is set. Otherwise the two leaves touch.
+                Length separation = spread.ShowSeparate ? spreadSeperation : Length.ZeroMM;
+                var size = CalculateSvgWidthAndHeight(spread, separation);
+                var svgElement = SVGWriter.CreateElementSvg(svg, size);
+                svgElement.AppendChild(AddFilterDefinitions(svg, mapping));
 
-            Stream result = WriteXmlToStream(svg);
-            RestoreCulture(culture);
-            return result;
+                var firstInSpread = RenderSpreadPart(spread.First, TranslationForLo(faceFirstSize, spread.First.Size, spread.Positioning, separation), TransformationForLo(spread.First.Size, spread.Positioning, svg), svg);
+                var secondInSpread = RenderSpreadPart(spread.Second, TranslationForHi(faceSecondSize, spread.Second.Size, spread.Positioning, separation), TransformationForHi(spread.Second.Size, svg), svg);
+
+                // With vertical positionings the second leaf is appended first, so the first leaf is
+                // painted on top where the two overlap.
+                if (spread.Positioning == SpreadPositioning.BottomTop || spread.Positioning == SpreadPositioning.RightLeft)
+                {
+                    svgElement.AppendChild(secondInSpread);
+                    svgElement.AppendChild(firstInSpread);
+                }
+                else
+                {
+                    svgElement.AppendChild(firstInSpread);
+                    svgElement.AppendChild(secondInSpread);
+                }
+
+                Stream result = WriteXmlToStream(svg);
+                return result;
+            }
+            finally
+            {
+                RestoreCulture(culture);
+            }
         }
 
         private XmlElement RenderSpreadPart(LeafFace leafFace, Translation translation, XmlAttribute svgTransformation, XmlDocument doc)

@@ -232,10 +232,11 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
 			XmlElement stop = doc.CreateElement("stop", svgRef);
 			AppendAttribute(stop, "offset", "0%");
 			AppendAttribute(stop, "style", "stop-color:" + stopColorStart);
-			// Only the exact uppercase string "#FFFFFF" is matched.
+			// Only the exact uppercase string "#FFFFFF" is matched; it is made transparent in the same
+			// style, so its stop-color stays.
 			if (stopColorStart == "#FFFFFF")
 			{
-				AppendAttribute(stop, "style", "stop-opacity:0");
+				stop.Attributes["style"].Value += ";stop-opacity:0";
 			}
 
 			gradient.AppendChild(stop);
@@ -245,7 +246,7 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
 			AppendAttribute(stop2, "style", "stop-color:" + stopColorEnd);
 			if (stopColorEnd == "#FFFFFF")
 			{
-				AppendAttribute(stop2, "style", "stop-opacity:0");
+				stop2.Attributes["style"].Value += ";stop-opacity:0";
 			}
 			gradient.AppendChild(stop2);
 

@@ -41,6 +41,8 @@ namespace Sheela.Tests
             Assert.Single(lines, l => (string)l.Attribute("stroke-dasharray") == "6,2,2,2,2,2");
             Assert.Single(lines, l => (string)l.Attribute("stroke-dasharray") == "6,4");
             Assert.Equal(8, svg.Descendants(Svg + "circle").Count());
+            // The fold gradients fade their white ends out and keep the white stop-color.
+            Assert.Equal(2, svg.Descendants(Svg + "stop").Count(s => (string)s.Attribute("style") == "stop-color:#FFFFFF;stop-opacity:0"));
             // The back face sits one face width plus the separation to the right, mirrored.
             var back = (string)svg.Root.Elements(Svg + "g").ElementAt(1).Element(Svg + "g").Attribute("transform");
             Assert.StartsWith(Invariant($"translate({Jobs.Pt(430):F3},{Jobs.Pt(10):F3}) matrix(-1,0,0,1,{Jobs.Pt(420):F3},0)"), back);
@@ -69,6 +71,10 @@ namespace Sheela.Tests
             // The second leaf is moved right by the first leaf's width.
             Assert.Equal(new[] { "translate(0.000,0.000)", Invariant($"translate({Jobs.Pt(210):F3},0.000)") },
                 svgs[1].Root.Elements(Svg + "g").Select(g => (string)g.Attribute("transform")));
+            // A spread with neither leaf renders two empty halves.
+            var empty = XDocument.Load(renderer.Render(new SpreadRendering(), Mapping(), Separation));
+            Assert.Equal(2, empty.Root.Elements(Svg + "g").Count());
+            Assert.Empty(Images(empty));
         }
 
         [Fact]
