@@ -93,12 +93,11 @@ namespace Ixvera.Ctlrsvc.Sheela.Lib.Values
         public static RgbColor White => new RgbColor(255, 255, 255);
 
         /// <summary>
-        /// An unknown name falls back to White instead of throwing. A null name throws from the
-        /// dictionary.
+        /// An unknown or missing name falls back to White instead of throwing.
         /// </summary>
         public static RgbColor FromName(string name)
         {
-            if (!ColorMap.TryGetValue(name, out var color))
+            if (name == null || !ColorMap.TryGetValue(name, out var color))
             {
                 return White;
             }

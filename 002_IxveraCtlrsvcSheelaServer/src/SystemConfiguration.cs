@@ -17,8 +17,14 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
       {
          // The client registration is held only long enough to read the printer configuration.
          IServerSession systemconfigSession = connection.RegisterClient( "sheela" );
-         CanPrintDuplexOnTabMedia = systemconfigSession.GetPrinterConfiguration().IsDuplexTabPrintingSupported();
-         systemconfigSession.UnregisterClient();
+         try
+         {
+            CanPrintDuplexOnTabMedia = systemconfigSession.GetPrinterConfiguration().IsDuplexTabPrintingSupported();
+         }
+         finally
+         {
+            systemconfigSession.UnregisterClient();
+         }
 
          // Returns itself so construction and fetch can be chained.
          return this;

@@ -40,6 +40,16 @@ namespace Sheela.Tests
             Assert.All(sheets, s => Assert.Equal(0xFFFFFF, s.MediaColor));
         }
 
+        [Fact]
+        public void MediaOutsideTheCatalogueWithNoColourNameIsWhite()
+        {
+            var deliverset = Jobs.Session().OpenJobForPrinting(1, new JobSettings()).OpenDeliverset(new DeliversetSettings());
+            deliverset.AddPdlPage(Jobs.Page(Jobs.Content(), Jobs.A4("A4 Unlisted", null)), 1);
+            deliverset.CloseDeliverset(true);
+
+            Assert.Equal(0xFFFFFF, deliverset.GetNextSheet().Sheet.MediaColor);
+        }
+
         /// <summary>
         /// Pages are padded with blanks to a multiple of four, bound on the right the first page
         /// is left of the fold, and the fold runs between the two pages of a face whichever way
