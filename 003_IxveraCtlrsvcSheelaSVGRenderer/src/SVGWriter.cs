@@ -232,8 +232,7 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
 			XmlElement stop = doc.CreateElement("stop", svgRef);
 			AppendAttribute(stop, "offset", "0%");
 			AppendAttribute(stop, "style", "stop-color:" + stopColorStart);
-			// Only the exact uppercase string "#FFFFFF" is matched; it is made transparent in the same
-			// style, so its stop-color stays.
+			// Only the exact uppercase string "#FFFFFF" is matched.
 			if (stopColorStart == "#FFFFFF")
 			{
 				stop.Attributes["style"].Value += ";stop-opacity:0";
