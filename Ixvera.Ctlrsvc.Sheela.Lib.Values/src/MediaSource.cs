@@ -1,7 +1,5 @@
 namespace Ixvera.Ctlrsvc.Sheela.Lib.Values
 {
-    using Ixvera.Ctlrsvc.Sheela.Lib.Values;
-
     /// <summary>
     /// PageId is only set for sources tied to a PDL page; otherwise it is null.
     /// </summary>
