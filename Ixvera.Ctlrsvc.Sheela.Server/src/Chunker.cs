@@ -172,21 +172,21 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
                         foreach (var pdlPageId in pdlPages.PdlPageIds)
                         {
                             deliverset.AddPdlPage(pdlPageSettings, pdlPageId);
-                            var deliverySheet = deliverset.GetNextSpread();
-                            while (deliverySheet.SpreadAvailability == SpreadAvailability.Spread)
+                            var deliverySpread = deliverset.GetNextSpread();
+                            while (deliverySpread.SpreadAvailability == SpreadAvailability.Spread)
                             {
-                                yield return deliverySheet.Spread;
-                                deliverySheet = deliverset.GetNextSpread();
+                                yield return deliverySpread.Spread;
+                                deliverySpread = deliverset.GetNextSpread();
                             }
                         }
                     }
 
                     deliverset.CloseDeliverset(i == jobModel.Deliversets.Count - 1);
-                    var deliverySheet2 = deliverset.GetNextSpread();
-                    while (deliverySheet2.SpreadAvailability == SpreadAvailability.Spread)
+                    var deliverySpread2 = deliverset.GetNextSpread();
+                    while (deliverySpread2.SpreadAvailability == SpreadAvailability.Spread)
                     {
-                        yield return deliverySheet2.Spread;
-                        deliverySheet2 = deliverset.GetNextSpread();
+                        yield return deliverySpread2.Spread;
+                        deliverySpread2 = deliverset.GetNextSpread();
                     }
                 }
                 else

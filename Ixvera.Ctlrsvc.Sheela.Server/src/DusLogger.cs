@@ -16,19 +16,19 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
             // Keeps only the part after the last backslash. When there is none, LastIndexOf
             // returns -1 and the whole path is kept.
             var lastIndex = sourceFilePath.LastIndexOf("\\");
-            DUS.Trace1(info, "SHEELA", sourceFilePath.Substring(lastIndex + 1), sourceLineNumber, memberName);
+            DUS.Trace1(info, Defines.ModuleName, sourceFilePath.Substring(lastIndex + 1), sourceLineNumber, memberName);
         }
 
         public void Trace2(string info, [CallerMemberName] string memberName = "", [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int sourceLineNumber = 0)
         {
             var lastIndex = sourceFilePath.LastIndexOf("\\");
-            DUS.Trace2(info, "SHEELA", sourceFilePath.Substring(lastIndex + 1), sourceLineNumber, memberName);
+            DUS.Trace2(info, Defines.ModuleName, sourceFilePath.Substring(lastIndex + 1), sourceLineNumber, memberName);
         }
 
         public void Trace3(string info, [CallerMemberName] string memberName = "", [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int sourceLineNumber = 0)
         {
             var lastIndex = sourceFilePath.LastIndexOf("\\");
-            DUS.Trace3(info, "SHEELA", sourceFilePath.Substring(lastIndex + 1), sourceLineNumber, memberName);
+            DUS.Trace3(info, Defines.ModuleName, sourceFilePath.Substring(lastIndex + 1), sourceLineNumber, memberName);
         }
     }
 }

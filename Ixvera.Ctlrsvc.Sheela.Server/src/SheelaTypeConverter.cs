@@ -782,18 +782,18 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
             var layoutSameUp = ToSheelaLib(deliversetSettings.LayoutSameUp);
             // The bar type is not part of the interface bar parameters. It is fixed here from
             // which field the bar came from.
-            var inforBar = deliversetSettings.HasInfoBar
-                ? (Values.BarParameters?)ToSheelaLib(deliversetSettings.InfoBar, Values.BarType.InfoBar)
+            var infoBar = deliversetSettings.HasInfoBar
+                ? ToSheelaLib(deliversetSettings.InfoBar, Values.BarType.InfoBar)
                 : null;
             var colorBar = deliversetSettings.HasColorBar
-                ? (Values.BarParameters?)ToSheelaLib(deliversetSettings.ColorBar, Values.BarType.ColorBar)
+                ? ToSheelaLib(deliversetSettings.ColorBar, Values.BarType.ColorBar)
                 : null;
             var stapling = ToSheelaLib(deliversetSettings.Stapling);
             var trimming = ToSheelaLib(deliversetSettings.Trimming);
             var perfectBound = deliversetSettings.PerfectBound;
             var multiFolding = ToSheelaLib(deliversetSettings.MultiFolding);
             var pageNumbers = deliversetSettings.HasPageNumbers
-                ? (Values.PageNumberParameters?)ToSheelaLib(deliversetSettings.PageNumbers)
+                ? ToSheelaLib(deliversetSettings.PageNumbers)
                 : null;
 
             return new DeliversetSettings(layoutBooklet,
@@ -802,7 +802,7 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
                                           stapling,
                                           trimming,
                                           colorBar,
-                                          inforBar,
+                                          infoBar,
                                           perfectBound,
                                           multiFolding,
                                           pageNumbers);
@@ -916,7 +916,7 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
             return new Values.PageNumberParameters(
                 pageNumberParameters.HasStartingPageNumber
                     ? pageNumberParameters.StartingPageNumber
-                    : (int?)null,
+                    : null,
                 ToSheelaLib(pageNumberParameters.Alignment));
         }
 
@@ -1347,7 +1347,7 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
             return new Values.Zooming(
                 zooming.AutomaticZoom
                     ? (double?)null
-                    : (double?)(zooming.ZoomFactor / 1000d),
+                    : zooming.ZoomFactor / 1000d,
                 zooming.AutomaticZoom);
         }
 
@@ -1454,7 +1454,7 @@ namespace Ixvera.Ctlrsvc.Sheela.Server
         /// </summary>
         private Length ToSheelaLib(double? length)
         {
-            return length.HasValue ? new Length(length.Value, LengthUnit.MM) : (Length)null;
+            return length.HasValue ? new Length(length.Value, LengthUnit.MM) : null;
         }
 
 
