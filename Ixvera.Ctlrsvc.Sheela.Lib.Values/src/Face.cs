@@ -7,9 +7,9 @@ namespace Ixvera.Ctlrsvc.Sheela.Lib.Values
     /// </summary>
     [Flags]
     public enum Face {
-        None    = 0b_________0,
-        Front   = 0b_________1,
-        Back    = 0b_________10,
-        Both    = 0b_________11,
+        None    = 0b00,
+        Front   = 0b01,
+        Back    = 0b10,
+        Both    = 0b11,
     }
 }

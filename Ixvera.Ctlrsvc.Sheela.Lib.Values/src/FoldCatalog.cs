@@ -58,35 +58,35 @@ namespace Ixvera.Ctlrsvc.Sheela.Lib.Values
             {
                 // Folds at 1/4, 2/4 and 3/4 of the width. GateFold currently produces the same
                 // lines.
-                var quaterPoint = (sheetSize / 4).AsPoint();
+                var quarterPoint = (sheetSize / 4).AsPoint();
 
                 return new[]
                 {
-                    ValleyFold(quaterPoint.X, Length.ZeroPT, Direction.Topwards),
-                    ValleyFold(quaterPoint.X * 2, Length.ZeroPT, Direction.Topwards),
-                    MountainFold(quaterPoint.X * 3, Length.ZeroPT, Direction.Topwards)
+                    ValleyFold(quarterPoint.X, Length.ZeroPT, Direction.Topwards),
+                    ValleyFold(quarterPoint.X * 2, Length.ZeroPT, Direction.Topwards),
+                    MountainFold(quarterPoint.X * 3, Length.ZeroPT, Direction.Topwards)
                 };
             }
 
             if (folding.Type == FoldType.GateFold)
             {
-                var quaterPoint = (sheetSize / 4).AsPoint();
+                var quarterPoint = (sheetSize / 4).AsPoint();
                 return new[]
                 {
-                    ValleyFold(quaterPoint.X, Length.ZeroPT, Direction.Topwards),
-                    ValleyFold(quaterPoint.X * 2, Length.ZeroPT, Direction.Topwards),
-                    MountainFold(quaterPoint.X * 3, Length.ZeroPT, Direction.Topwards)
+                    ValleyFold(quarterPoint.X, Length.ZeroPT, Direction.Topwards),
+                    ValleyFold(quarterPoint.X * 2, Length.ZeroPT, Direction.Topwards),
+                    MountainFold(quarterPoint.X * 3, Length.ZeroPT, Direction.Topwards)
                 };
             }
 
             if (folding.Type == FoldType.SimpleGateFold)
             {
-                var quaterPoint = (sheetSize / 4).AsPoint();
+                var quarterPoint = (sheetSize / 4).AsPoint();
                 // Only the outer quarter folds, with both panels folding inwards.
                 return new[]
                 {
-                    ValleyFold(quaterPoint.X, Length.ZeroPT, Direction.Topwards),
-                    ValleyFold(quaterPoint.X * 3, Length.ZeroPT, Direction.Topwards),
+                    ValleyFold(quarterPoint.X, Length.ZeroPT, Direction.Topwards),
+                    ValleyFold(quarterPoint.X * 3, Length.ZeroPT, Direction.Topwards),
                 };
             }
 
@@ -95,11 +95,11 @@ namespace Ixvera.Ctlrsvc.Sheela.Lib.Values
                 // A valley fold at the midpoint and a mountain fold at 3/4: 400 PT wide gives 200
                 // and 300.
                 var midPoint = (sheetSize / 2).AsPoint();
-                var quaterPoint = (sheetSize / 4).AsPoint();
+                var quarterPoint = (sheetSize / 4).AsPoint();
                 return new[]
                 {
                     ValleyFold(midPoint.X, Length.ZeroPT, Direction.Topwards),
-                    MountainFold(midPoint.X + quaterPoint.X, Length.ZeroPT, Direction.Topwards)
+                    MountainFold(midPoint.X + quarterPoint.X, Length.ZeroPT, Direction.Topwards)
                 };
             }
 

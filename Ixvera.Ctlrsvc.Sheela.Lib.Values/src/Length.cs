@@ -148,8 +148,7 @@ namespace Ixvera.Ctlrsvc.Sheela.Lib.Values
         /// </summary>
         public static double operator /(Length self, Length other)
         {
-            var numReturn = self.Value / other.Convert(self.Unit).Value;
-            return numReturn;
+            return self.Value / other.Convert(self.Unit).Value;
         }
 
         public static Length operator *(Length other, double scalar)

@@ -96,12 +96,12 @@ namespace Ixvera.Ctlrsvc.Sheela.Lib.Values
         /// <summary>
         /// Only an inclusive tab has width; it is a fixed 13 mm.
         /// </summary>
-        public Length TabWidth() { return HasTab() ? new Length(13, LengthUnit.MM) : new Length(0, LengthUnit.MM); }
+        public Length TabWidth() { return HasTab() ? new Length(13, LengthUnit.MM) : Length.ZeroMM; }
         /// <summary>
         /// Each tab takes one cycle-length share of the edge: a 297 mm height with a cycle of 5
         /// gives 59.4 mm. A cycle of 0 or less counts as 1.
         /// </summary>
-        public Length TabHeight() { return HasTab() ? (MustBeSEF() ? Size.Width : Size.Height) / Math.Max(1, CycleLength) : new Length(0, LengthUnit.MM); }
+        public Length TabHeight() { return HasTab() ? (MustBeSEF() ? Size.Width : Size.Height) / Math.Max(1, CycleLength) : Length.ZeroMM; }
         public Size SizeOfTab() { return new Size(TabWidth(), TabHeight()); }
 
         /// <summary>

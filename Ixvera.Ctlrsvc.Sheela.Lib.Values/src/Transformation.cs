@@ -369,7 +369,7 @@ namespace Ixvera.Ctlrsvc.Sheela.Lib.Values
 
         public static Translation Origin()
         {
-            return new Translation(new Length(0, LengthUnit.PT), new Length(0, LengthUnit.PT));
+            return new Translation(Length.ZeroPT, Length.ZeroPT);
         }
 
         /// <summary>Create a translation from the receiver, in the Y-direction.</summary>
