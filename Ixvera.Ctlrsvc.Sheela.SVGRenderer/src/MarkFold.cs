@@ -27,7 +27,7 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer {
                 // The shade is a fifth of the width and sits to the left of the fold, overlapping
                 // it by FoldOverlap. For a width of 100 mm it is 20 mm wide and starts at x = -18
                 // mm.
-                var rect = SVGWriter.CreateElementRect(parent.OwnerDocument, new Point(new Length(-size.Width.As(LengthUnit.MM) / 5 + FoldOverlap, LengthUnit.MM), new Length(0, LengthUnit.MM)), new Ixvera.Ctlrsvc.Sheela.Lib.Values.Size(new Length(size.Width.As(LengthUnit.MM) / 5, LengthUnit.MM), new Length(size.Height.As(LengthUnit.MM), LengthUnit.MM)), "url(#fold_grad_valley)", "");
+                var rect = SVGWriter.CreateElementRect(parent.OwnerDocument, new Point(new Length(-size.Width.As(LengthUnit.MM) / 5 + FoldOverlap, LengthUnit.MM), Length.ZeroMM), new Ixvera.Ctlrsvc.Sheela.Lib.Values.Size(new Length(size.Width.As(LengthUnit.MM) / 5, LengthUnit.MM), new Length(size.Height.As(LengthUnit.MM), LengthUnit.MM)), "url(#fold_grad_valley)", "");
                 SVGWriter.AppendAttribute(rect, "opacity", "0.2");
                 parent.AppendChild(rect);
                 var line = SVGWriter.CreateElementLine(parent.OwnerDocument, new Point(Length.ZeroPT, new Length(-FoldOverlap, LengthUnit.MM)), new Point(Length.ZeroPT, size.Height + new Length(FoldOverlap, LengthUnit.MM)), "#536D89", new Length(1, LengthUnit.MM), "butt");
@@ -41,7 +41,7 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer {
                 parent.AppendChild(linearGradient);
                 // The mountain shade starts FoldOverlap mm to the left of the fold and extends a
                 // fifth of the width to the right, the mirror of the valley case.
-                var rect = SVGWriter.CreateElementRect(parent.OwnerDocument, new Point(new Length(-FoldOverlap, LengthUnit.MM), new Length(0, LengthUnit.MM)), new Ixvera.Ctlrsvc.Sheela.Lib.Values.Size(new Length(size.Width.As(LengthUnit.MM) / 5, LengthUnit.MM), new Length(size.Height.As(LengthUnit.MM), LengthUnit.MM)), "url(#fold_grad_mountain)", "");
+                var rect = SVGWriter.CreateElementRect(parent.OwnerDocument, new Point(new Length(-FoldOverlap, LengthUnit.MM), Length.ZeroMM), new Ixvera.Ctlrsvc.Sheela.Lib.Values.Size(new Length(size.Width.As(LengthUnit.MM) / 5, LengthUnit.MM), new Length(size.Height.As(LengthUnit.MM), LengthUnit.MM)), "url(#fold_grad_mountain)", "");
                 SVGWriter.AppendAttribute(rect, "opacity", "0.2");
                 parent.AppendChild(rect);
                 var line = SVGWriter.CreateElementLine(parent.OwnerDocument, new Point(Length.ZeroPT, new Length(-FoldOverlap, LengthUnit.MM)), new Point(Length.ZeroPT, size.Height + new Length(FoldOverlap, LengthUnit.MM)), "#FFFFFF", new Length(1, LengthUnit.MM), "butt");

@@ -39,13 +39,13 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer {
         void DrawImpositionTrimMark(XmlElement parent, string stroke, Length strokeWidth, string strokeLinecap) {
             // The mark runs from 3 to 8 mm above the top edge, leaving a 3 mm gap before the trim
             // line.
-            var line = SVGWriter.CreateElementLine(parent.OwnerDocument, new Point(Length.ZeroPT, new Length(-03, LengthUnit.MM)), new Point(Length.ZeroPT, new Length(-08, LengthUnit.MM)), stroke, strokeWidth, strokeLinecap);
+            var line = SVGWriter.CreateElementLine(parent.OwnerDocument, new Point(Length.ZeroPT, new Length(-3, LengthUnit.MM)), new Point(Length.ZeroPT, new Length(-8, LengthUnit.MM)), stroke, strokeWidth, strokeLinecap);
             parent.AppendChild(line);
         }
 
         void DrawPreviewTrimMark(XmlElement parent, Ixvera.Ctlrsvc.Sheela.Lib.Values.Size size) {
             // The dashed cut line overshoots the page by 3 mm at both ends.
-            var line = SVGWriter.CreateElementLine(parent.OwnerDocument, new Point(Length.ZeroPT, new Length(-03, LengthUnit.MM)), new Point(Length.ZeroPT, size.Height + new Length(3, LengthUnit.MM)), "#536D89", new Length(0.5, LengthUnit.MM), "butt");
+            var line = SVGWriter.CreateElementLine(parent.OwnerDocument, new Point(Length.ZeroPT, new Length(-3, LengthUnit.MM)), new Point(Length.ZeroPT, size.Height + new Length(3, LengthUnit.MM)), "#536D89", new Length(0.5, LengthUnit.MM), "butt");
             SVGWriter.AppendAttribute(line, "stroke-dasharray", "3,3");
             parent.AppendChild(line);
 

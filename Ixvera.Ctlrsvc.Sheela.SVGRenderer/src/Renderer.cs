@@ -61,17 +61,17 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
         /// </summary>
         private Size CalculateSvgWidthAndHeight(SpreadRendering spread, Length separation)
         {
-            Length height = new Length(0d, LengthUnit.MM);
-            Length width = new Length(0d, LengthUnit.MM);
-            // Here "vertical" is true for LeftRight and RightLeft, which place the leaves side
-            // by side. All other positionings stack them top to bottom.
-            bool vertical = spread.Positioning == SpreadPositioning.LeftRight || spread.Positioning == SpreadPositioning.RightLeft;
+            Length height = Length.ZeroMM;
+            Length width = Length.ZeroMM;
+            // LeftRight and RightLeft place the leaves side by side. All other positionings stack
+            // them top to bottom.
+            bool sideBySide = spread.Positioning == SpreadPositioning.LeftRight || spread.Positioning == SpreadPositioning.RightLeft;
             if (spread.First == null && spread.Second != null)
             {
                 height = spread.Second.Size.Height;
                 width = spread.Second.Size.Width;
 
-                if (!vertical)
+                if (!sideBySide)
                 {
                     return new Size(width, (height * 2) + separation);
                 }
@@ -85,7 +85,7 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
                 height = spread.First.Size.Height;
                 width = spread.First.Size.Width;
 
-                if (!vertical)
+                if (!sideBySide)
                 {
                     return new Size(width, height * 2 + separation);
                 }
@@ -96,7 +96,7 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
             }
             else
             {
-                if (vertical)
+                if (sideBySide)
                 {
                     // The taller leaf sets the height, and the widths are added up.
                     height = (spread.Second.Size.Height > spread.First.Size.Height) ? spread.Second.Size.Height : spread.First.Size.Height;
@@ -186,8 +186,7 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
 
                 // The document is serialized while the invariant culture is still set, and the culture
                 // is restored only afterwards.
-                Stream result = WriteXmlToStream(svg);
-                return result;
+                return WriteXmlToStream(svg);
             }
             finally
             {
@@ -240,9 +239,9 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
         /// Renders two leaf faces as a spread. A missing or zero-sized leaf is replaced by an empty
         /// LeafFace with an identity transformation, so both halves can always be rendered.
         /// </summary>
-        public Stream Render(SpreadRendering spread, ContentMapping mapping, Length spreadSeperation)
+        public Stream Render(SpreadRendering spread, ContentMapping mapping, Length spreadSeparation)
         {
-            Size faceFirstSize, faceSecondSize;
+            Size firstLeafShift, secondLeafShift;
             // This replaces spread.First on the caller's object, so the caller sees the change
             // after the call.
             if (spread.First == null || (spread.First.Size == new Size(Length.ZeroMM, Length.ZeroMM)))
@@ -251,14 +250,14 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
                 spread.First.Transformation = Transformation.Identity;
                 spread.First.Size = new Size(Length.ZeroMM, Length.ZeroMM);
                 spread.First.SheetFace = null;
-                // faceSecondSize is the size of the first leaf, or the size of the second when the
+                // secondLeafShift is the size of the first leaf, or the size of the second when the
                 // first is empty. It is used as the shift that places the second leaf beyond the
                 // first one. A missing second leaf gives a zero shift, as its empty stand-in would.
-                faceSecondSize = spread.Second?.Size ?? new Size(Length.ZeroMM, Length.ZeroMM);
+                secondLeafShift = spread.Second?.Size ?? new Size(Length.ZeroMM, Length.ZeroMM);
             }
             else
             {
-                faceSecondSize = spread.First.Size;
+                secondLeafShift = spread.First.Size;
             }
 
             if (spread.Second == null || (spread.Second.Size == new Size(Length.ZeroMM, Length.ZeroMM)))
@@ -267,13 +266,13 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
                 spread.Second.Transformation = Transformation.Identity;
                 spread.Second.Size = new Size(Length.ZeroMM, Length.ZeroMM);
                 spread.Second.SheetFace = null;
-                // faceFirstSize is the size of the second leaf, or the size of the first when the
+                // firstLeafShift is the size of the second leaf, or the size of the first when the
                 // second is empty. It is used to place the first leaf beyond the second one.
-                faceFirstSize = spread.First.Size;
+                firstLeafShift = spread.First.Size;
             }
             else
             {
-                faceFirstSize = spread.Second.Size;
+                firstLeafShift = spread.Second.Size;
             }
 
             _idToUrl.IdToUrlMap = mapping.IdToUrlMap;
@@ -286,13 +285,13 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
             {
                 var svg = new XmlDocument();
                 // The separation only counts when ShowSeparate is set. Otherwise the two leaves touch.
-                Length separation = spread.ShowSeparate ? spreadSeperation : Length.ZeroMM;
+                Length separation = spread.ShowSeparate ? spreadSeparation : Length.ZeroMM;
                 var size = CalculateSvgWidthAndHeight(spread, separation);
                 var svgElement = SVGWriter.CreateElementSvg(svg, size);
                 svgElement.AppendChild(AddFilterDefinitions(svg, mapping));
 
-                var firstInSpread = RenderSpreadPart(spread.First, TranslationForLo(faceFirstSize, spread.First.Size, spread.Positioning, separation), TransformationForLo(spread.First.Size, spread.Positioning, svg), svg);
-                var secondInSpread = RenderSpreadPart(spread.Second, TranslationForHi(faceSecondSize, spread.Second.Size, spread.Positioning, separation), TransformationForHi(spread.Second.Size, svg), svg);
+                var firstInSpread = RenderSpreadPart(spread.First, TranslationForLo(firstLeafShift, spread.First.Size, spread.Positioning, separation), TransformationForLo(spread.First.Size, spread.Positioning, svg), svg);
+                var secondInSpread = RenderSpreadPart(spread.Second, TranslationForHi(secondLeafShift, spread.Second.Size, spread.Positioning, separation), TransformationForHi(spread.Second.Size, svg), svg);
 
                 // With vertical positionings the second leaf is appended first, so the first leaf is
                 // painted on top where the two overlap.
@@ -307,8 +306,7 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
                     svgElement.AppendChild(secondInSpread);
                 }
 
-                Stream result = WriteXmlToStream(svg);
-                return result;
+                return WriteXmlToStream(svg);
             }
             finally
             {
@@ -511,7 +509,7 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
         {
             var aux = SVGWriter.CreateElementG(doc);
             var inverseTransformation = transformation.Inverse();
-            var rec = transformation.Transform(new Rectangle(new Point(new Length(0d, LengthUnit.PT), new Length(0d, LengthUnit.PT)), new Point(new Length(size.Width.AsPT, LengthUnit.PT), new Length(size.Height.AsPT, LengthUnit.PT))));
+            var rec = transformation.Transform(new Rectangle(Point.Origin(LengthUnit.PT), new Point(new Length(size.Width.AsPT, LengthUnit.PT), new Length(size.Height.AsPT, LengthUnit.PT))));
             aux.Attributes.Append(SVGWriter.CreateAttributeTransformWithMatrix(doc, inverseTransformation.A, inverseTransformation.B, inverseTransformation.C, inverseTransformation.D, inverseTransformation.Tx, inverseTransformation.Ty));
             AddClipPath(aux, rec);
             return aux;

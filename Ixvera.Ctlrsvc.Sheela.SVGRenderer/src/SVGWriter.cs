@@ -55,9 +55,7 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
 		public virtual XmlElement CreateElementDefs(XmlDocument doc)
 		{
 			const string svgRef = "http://www.w3.org/2000/svg";
-			XmlElement defs = doc.CreateElement("defs", svgRef);
-
-			return defs;
+			return doc.CreateElement("defs", svgRef);
 		}
 
 		public virtual XmlComment CreateElementComment(XmlDocument doc, string comment)
@@ -145,8 +143,7 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
 		public virtual XmlElement CreateElementG(XmlDocument doc)
 		{
 			const string svgRef = "http://www.w3.org/2000/svg";
-			XmlElement g = doc.CreateElement("g", svgRef);
-			return g;
+			return doc.CreateElement("g", svgRef);
 		}
 
 		public virtual XmlElement AddClipPath(XmlElement g, Rectangle rectangle)
@@ -174,12 +171,12 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
 			XmlDocument doc = g.OwnerDocument;
 			XmlElement clipPath = doc.CreateElement("clipPath", svgRef);
 
-			XmlElement clipRect = doc.CreateElement("path", svgRef);
-			AppendAttribute(clipRect, "d", pathSpec);
-			clipPath.AppendChild(clipRect);
+			XmlElement path = doc.CreateElement("path", svgRef);
+			AppendAttribute(path, "d", pathSpec);
+			clipPath.AppendChild(path);
 
 			// The id is generated from the path element rather than from the path string.
-			string xlinkId = "clip-" + Convert.ToString(IdentifierGenerator.Generate(clipRect), 16);
+			string xlinkId = "clip-" + Convert.ToString(IdentifierGenerator.Generate(path), 16);
 			AppendAttribute(clipPath, "id", xlinkId);
 			AppendAttribute(g, "clip-path", "url(#" + xlinkId + ")");
 			g.AppendChild(clipPath);
@@ -254,8 +251,7 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
 
 		public virtual XmlAttribute CreateAttributeTransform(XmlDocument doc)
 		{
-			XmlAttribute attr = doc.CreateAttribute("transform");
-			return attr;
+			return doc.CreateAttribute("transform");
 		}
 
 		public virtual XmlAttribute CreateAttributeTransformWithMatrix(XmlDocument doc, double A, double B, double C, double D, double Tx, double Ty)
@@ -418,15 +414,15 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
 		public virtual XmlElement CreateElementText(XmlDocument doc, Size size, Point p, string text, string style)
 		{
 			const string svgRef = "http://www.w3.org/2000/svg";
-			XmlElement attr = doc.CreateElement("text", svgRef);
-			attr.InnerText = $"{text}";
-			AppendAttribute(attr, "style", style);
-			AppendAttribute(attr, "x", p.X);
-			AppendAttribute(attr, "y", p.Y);
-			AppendAttribute(attr, "transform",
+			XmlElement textElement = doc.CreateElement("text", svgRef);
+			textElement.InnerText = $"{text}";
+			AppendAttribute(textElement, "style", style);
+			AppendAttribute(textElement, "x", p.X);
+			AppendAttribute(textElement, "y", p.Y);
+			AppendAttribute(textElement, "transform",
 				$"matrix({Flip0},0,{size.Height.AsPT:F})"
 				);
-			return attr;
+			return textElement;
 		}
 
 		/// <summary>
@@ -517,22 +513,22 @@ namespace Ixvera.Ctlrsvc.Sheela.SVGRenderer
 			gTranslated.Attributes.Append(CreateAttributeTransformWithTranslate(doc, translation));
 
 			const string svgRef = "http://www.w3.org/2000/svg";
-			XmlElement attr = doc.CreateElement("text", svgRef);
+			XmlElement textElement = doc.CreateElement("text", svgRef);
 
-			gTranslated.AppendChild(attr);
+			gTranslated.AppendChild(textElement);
 			string matrixString = $"matrix({Flip0},0,{size.Height.AsPT:F})";
 			// The filter must be present in the document's defs, which
 			// CreatePageNumberTextWhiteBackgroundFilter supplies under this id.
-			AppendAttribute(attr, "filter", "url(#page-number-text-white-background)");
-			AppendAttribute(attr, "x", $"{x.AsPT}");
-			AppendAttribute(attr, "y", $"{y.AsPT}");
-			AppendAttribute(attr, "dx", "0");
-			AppendAttribute(attr, "dy", $"{dy}");
-			AppendAttribute(attr, "font-family", fontName);
-			AppendAttribute(attr, "font-size", $"{fontSize}");
-			AppendAttribute(attr, "text-anchor", textAnchor);
-			AppendAttribute(attr, "transform", matrixString);
-			attr.InnerText = $"{text}";
+			AppendAttribute(textElement, "filter", "url(#page-number-text-white-background)");
+			AppendAttribute(textElement, "x", $"{x.AsPT}");
+			AppendAttribute(textElement, "y", $"{y.AsPT}");
+			AppendAttribute(textElement, "dx", "0");
+			AppendAttribute(textElement, "dy", $"{dy}");
+			AppendAttribute(textElement, "font-family", fontName);
+			AppendAttribute(textElement, "font-size", $"{fontSize}");
+			AppendAttribute(textElement, "text-anchor", textAnchor);
+			AppendAttribute(textElement, "transform", matrixString);
+			textElement.InnerText = $"{text}";
 
 			return g;
 		}
