@@ -26,7 +26,7 @@ namespace Ixvera.Ctlrsvc.Sheela.Lib
         }
 
         /// <summary>
-        /// The sheets carry all the flattener needs, so the configuration is not used yet.
+        /// The sheets carry all the flattener needs, so the configuration is not used.
         /// </summary>
         public static IFlattener CreateInstance(ISystemConfiguration systemConfiguration)
         {
